@@ -1,0 +1,53 @@
+namespace QuasaRoOfficeData
+{
+    /// <summary>
+    /// Summary description for ExternConversioFormatData.
+    /// </summary>
+    public class ExternConversioFormatData : ExternDataBase
+    {
+        /// <summary>
+        /// Hides the base id; ExternDataList.GetById, which reads the base Id, never sees this
+        /// value.
+        /// </summary>
+        private int _id;
+        private string _translatedName;
+        
+        public ExternConversioFormatData(int id, string translatedName)
+        {
+            _id = id;
+            _translatedName = translatedName;
+        }
+        
+        public ExternConversioFormatData()
+        {
+        }
+        
+        /// <summary>
+        /// new rather than override, so code holding an ExternDataBase reads the base id, which is
+        /// zero here.
+        /// </summary>
+        public new int Id
+        {
+            get
+            {
+                return _id;
+            }
+            set
+            {
+                _id = value;
+            }
+        }
+        
+        public string TranslatedName
+        {
+            get
+            {
+                return _translatedName;
+            }
+            set
+            {
+                _translatedName = value;
+            }
+        }
+    }
+}

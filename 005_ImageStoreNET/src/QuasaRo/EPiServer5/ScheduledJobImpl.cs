@@ -1,0 +1,45 @@
+using System;
+using System.Web;
+
+using ImageStoreNET.CMS.EPiServerInterfaces;
+
+using EPiServer;
+using EPiServer.PlugIn;
+using EPiServer.Scheduler;
+using EPiServer.DataAbstraction;
+
+namespace QuasaRo.EPiServer5
+{
+    /// <summary>
+    /// Looks up CMS scheduled jobs by method and type, or by id.
+    /// </summary>
+    public class ScheduledJobImpl : IScheduledJob
+	{
+        /// <summary>
+        /// Return job ID
+        /// </summary>
+        public Guid GetJobId(string method, string typeName, string assemblyName)
+        {
+            // finding scheduled job
+            ScheduledJob sj = ScheduledJob.Load(method, typeName, assemblyName);
+            if (null != sj)
+            {
+                return sj.ID;
+            }
+            // Guid.Empty means no job matched.
+            return Guid.Empty;
+        }
+
+        /// <summary>
+        /// Get the next execution time of the job
+        /// </summary>
+        public DateTime NextExecution(Guid ID)
+        {
+            // No null check, unlike GetJobId, so an unknown id fails here.
+            ScheduledJob sj = ScheduledJob.Load(ID);
+            return sj.NextExecution;
+        }
+
+
+	}
+}
