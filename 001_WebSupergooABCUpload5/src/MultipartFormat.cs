@@ -33,8 +33,7 @@ namespace WebSupergoo.ABCUpload5 {
         MemoryStream ms=new MemoryStream(inExpectedSize);
         this.WriteTo(ms);
         ms.Close();
-        // GetBuffer returns the whole internal array, which may be longer than the written data.
-        return ms.GetBuffer();
+        return ms.ToArray();
       }
 
       public void CloseParts() {
@@ -123,7 +122,7 @@ namespace WebSupergoo.ABCUpload5 {
 
       public string BoundaryText {
         get {
-          return MultipartFormat.BoundaryHelper.x0(this.boundaryLine);
+          return MultipartFormat.BoundaryHelper.GetBoundaryString(this.boundaryLine);
         }
       }
 
@@ -242,7 +241,7 @@ namespace WebSupergoo.ABCUpload5 {
               if (nextlen > 0) {
                 this.CurrentPart.AddChunkFromStream(stream, nextlen);
               }
-              this.CurrentPart.x7();
+              this.CurrentPart.FlushFile();
               stream.Position += this.boundary.Length + 2;
               this.currentPart = null;
               this.state=ParseState.SkipLineBreak;
@@ -283,7 +282,7 @@ namespace WebSupergoo.ABCUpload5 {
       public byte[] LastPartBytes {
         get {
           if (this.PartCount > 0) {
-            return this[this.PartCount-1].x2();
+            return this[this.PartCount-1].Data;
           } else {
             return new byte[0];
           }
@@ -309,7 +308,7 @@ namespace WebSupergoo.ABCUpload5 {
 
       void CloseCurrentPart() {
         if (this.currentPart != null) {
-          this.currentPart.x7();
+          this.currentPart.FlushFile();
           this.currentPart = null;
         }
       }
@@ -375,7 +374,7 @@ namespace WebSupergoo.ABCUpload5 {
       public void ReleaseFile() {
         this.attributes.Clear();
         if (this.tempFile != null) {
-          this.tempFile.x1();
+          this.tempFile.Delete();
         }
         this.tempFile = null;
       }
@@ -593,6 +592,8 @@ namespace WebSupergoo.ABCUpload5 {
 
       public static byte[] ReadBoundary(Stream inStream) {
         MacCodec stream=new MacCodec(inStream);
+        // The boundary line is read from the start, where ReadBoundaryLine finds it too.
+        stream.Position = 0;
         byte[] boundary  = BoundaryHelper.ReadBoundaryLine(inStream);
         long pos;
 

@@ -47,10 +47,10 @@ namespace WebSupergoo.ABCUpload5 {
     /// </summary>
     private void Context_BeginRequest(Object src, EventArgs e) {
       UploadConfig lc = UploadConfig.Instance;
-      if (lc.Advanced.x0) {
+      if (lc.Advanced.EnableProgressBar) {
         HttpApplication app = (HttpApplication)src;
-        String query = app.Request.QueryString[lc.QueryFields.x0];
-        String path = app.Request.QueryString[lc.QueryFields.x1];
+        String query = app.Request.QueryString[lc.QueryFields.UploadIdField];
+        String path = app.Request.QueryString[lc.QueryFields.DumpPath];
         // Requests carrying neither query field pass through untouched, so ordinary pages pay only
         // two query lookups.
         if (query != null || path != null) {
@@ -60,15 +60,15 @@ namespace WebSupergoo.ABCUpload5 {
           RaiseProgress(prog.ID);
           try {
             Registration.x4();
-            TempFile.x0(lc.Advanced.x6, true);
+            TempFile.SetFolder(lc.Advanced.TempDirectory, true);
             RequestHandler.x1(this, app, prog, lc, path);
           } catch (Exception ex) {
-            if (UploadConfig.Instance.Advanced.x7) {
+            if (UploadConfig.Instance.Advanced.LogExceptions) {
               Log.x3(ex);
             }
             // The failure text goes into the progress note and is raised again, so a client
             // polling progress learns why the upload stopped.
-            prog.Note = String.Format(lc.Notes.x0, ex.Message);
+            prog.Note = String.Format(lc.Notes.ExceptionMessage, ex.Message);
             RaiseProgress(prog.ID);
             // Only access errors propagate to ASP.NET; every other failure is swallowed after
             // logging.

@@ -23,9 +23,8 @@ namespace WebSupergoo.ABCUpload5 {
     /// type or ID is absent, so a zero length means not found.
     /// </summary>
     public void FindResource(uint inType, ushort inID, out int outData, out int outLen) {
-      // Holds the last valid index, not the length, so the checks below compare end offsets
-      // against it.
-      int flen = (int)this.stream.Length-1;
+      // End offsets are exclusive, so the checks below compare them with the length.
+      int flen = (int)this.stream.Length;
       int numRsrc = 0;
       int asize = 0;
       int i=0;
@@ -48,7 +47,7 @@ namespace WebSupergoo.ABCUpload5 {
       this.record.Start = 0;
       for (i=0; i<numRsrc; i++) {
         if (this.entry.ResourceType == inType) {
-          this.record.Read(this.stream, this.entry.Offset+this.entry.Index-4);
+          this.record.Read(this.stream, this.trailer.Start+this.trailer.EntryCount+this.entry.Index);
           // Record count is stored minus one, as with the entry count above.
           asize=this.entry.Flags+1;
           break;
@@ -81,7 +80,7 @@ namespace WebSupergoo.ABCUpload5 {
       if (this.list.Offset+this.list.Size+this.list.Count > flen) {
         return;
       }
-      // Data starts after the 8-byte list header.
+      // Data starts after its 4-byte length.
       outData = this.list.Offset+this.list.Size;
       outLen = this.list.Count;
     }
@@ -161,7 +160,7 @@ namespace WebSupergoo.ABCUpload5 {
       public int Offset;
 
       public void Read(MacCodec inStream, int inOffset) {
-        this.Size = 8;
+        this.Size = 4;
         this.Offset = inOffset;
         inStream.Position = this.Offset;
         this.Count = inStream.x2();
@@ -202,8 +201,8 @@ namespace WebSupergoo.ABCUpload5 {
         this.Id = inStream.x5();
         inStream.Position = this.Start+4;
         this.Value = inStream.x2();
-        // Keeps the low 24 bits and shifts left 8, so a raw 0x00000012 becomes 0x1200.
-        this.Value = (this.Value & 0xffffff)<<8;
+        // Keeps the low 24 bits, the data offset; the high byte holds the attributes.
+        this.Value = this.Value & 0xffffff;
       }
     }
     class Trailer {

@@ -46,7 +46,7 @@ namespace WebSupergoo.ABCUpload5 {
       ProgressState prog = (ProgressState)sessions[inID];
       if (prog == null) {
         //No previous session.  Someone else started ABC.  Just fake a session to use with the modifier methods to save code
-        prog = new ProgressState(inID, UploadConfig.Instance.Notes.x1, UploadConfig.Instance.Advanced.x5);
+        prog = new ProgressState(inID, UploadConfig.Instance.Notes.ConnectingMessage, UploadConfig.Instance.Advanced.ChunkSize);
       }
       return prog;
     }
@@ -63,7 +63,7 @@ namespace WebSupergoo.ABCUpload5 {
     public static ProgressState CreateSession(int inID) {
       //Clean up before adding a new one
       PurgeStale();
-      ProgressState prog = new ProgressState(inID, "", UploadConfig.Instance.Advanced.x5);
+      ProgressState prog = new ProgressState(inID, "", UploadConfig.Instance.Advanced.ChunkSize);
       lock (sessions.SyncRoot) {
         sessions[inID] = prog;
       }

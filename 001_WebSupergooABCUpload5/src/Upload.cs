@@ -35,6 +35,26 @@ namespace WebSupergoo.ABCUpload5
 		private System.Web.HttpContext context;
 
 		/// <summary>
+		/// Joins a new upload to the current request: its body is parsed into parts, each file
+		/// spooled to a temporary file until Dispose.
+		/// </summary>
+		public Upload()
+		{
+			try
+			{
+				this.context = HttpContext.Current;
+				this.codePage = this.context.Request.ContentEncoding.CodePage;
+				this.parser = RequestHandler.Parse(this.context.Request.InputStream, this.codePage, true, null, null);
+				this.files = new UploadedFileCollection(this.parser);
+			}
+			catch (Exception ex)
+			{
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				throw ex;
+			}
+		}
+
+		/// <summary>
 		/// Get/sets whether or not to overwrite when a file is saved.
 		/// </summary>
 		public bool Overwrite		

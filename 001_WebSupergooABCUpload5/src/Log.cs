@@ -1,0 +1,17 @@
+namespace WebSupergoo.ABCUpload5 {
+  using System;
+  using System.Diagnostics;
+
+  /// <summary>
+  /// Writes the component's messages to the trace listeners of the application.
+  /// </summary>
+  internal class Log {
+    public static void x0(string inMessage) {
+      Trace.WriteLine(inMessage, "WebSupergoo.ABCUpload5");
+    }
+
+    public static void x3(Exception inException) {
+      x0(inException.ToString());
+    }
+  }
+}

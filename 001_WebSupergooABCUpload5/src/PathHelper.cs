@@ -1,0 +1,14 @@
+namespace WebSupergoo.ABCUpload5 {
+  /// <summary>
+  /// File-name parts of paths; "" when a path ends in a separator.
+  /// </summary>
+  internal class PathHelper {
+    public static string x1(string inPath) {
+      return inPath.Substring(inPath.LastIndexOfAny(new char[] {'\\', '/'})+1);
+    }
+
+    public static string x2(string inVirtualPath) {
+      return inVirtualPath.Substring(inVirtualPath.LastIndexOf('/')+1);
+    }
+  }
+}
