@@ -63,14 +63,14 @@ namespace WebSupergoo.ABCUpload5 {
         if (whyte < 10) {
           return false;
         }
-        int end = whyte - 2;//leave off \r\n
         //ignore data chunks that contain "-" or "--" at the beginning...
-        for (int xx=inStart+2; xx < end; ) {
+        // The samples reach the last byte, so a run of boundary dashes near the end is seen too.
+        for (int xx=inStart+2; xx < whyte; ) {
           if (inBuffer[xx] != '-') {
             xx += dashes;
             continue;
           }
-          if (inBuffer[xx+1] == '-' && inBuffer[xx+2] == '-') {
+          if (xx+2 < whyte && inBuffer[xx+1] == '-' && inBuffer[xx+2] == '-') {
             //ends with boundary
             return false;
           }
