@@ -68,7 +68,7 @@ namespace Tests.Abc {
             Assert.Equal("file", parser[0].Name);
             Assert.False(parser[0].HasData);
             Assert.Null(parser[0].TempFile);
-            Assert.Equal(new byte[0], parser.LastPartBytes ?? new byte[0]);
+            Assert.Null(parser.LastPartBytes);
             Assert.Equal(body, parser.ExportBytes(0));
         }
     }
