@@ -200,7 +200,6 @@ private System.Windows.Forms.Label ProgressLabel;
 			// 
 			// Installation
 			// 
-			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(532, 773);
 			this.Controls.Add(this.GroupBox1);
 			this.Controls.Add(this.ProgressPanel);

@@ -66,7 +66,7 @@ namespace Installation.Controls
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.rtb_greetingMessage = new Installation.Controls.InformationRichTextBox();
+			this.rtb_greetingMessage = new global::Installation.Controls.InformationRichTextBox();
 			this.SuspendLayout();
 			// 
 			// rtb_greetingMessage

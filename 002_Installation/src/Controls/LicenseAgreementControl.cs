@@ -65,7 +65,7 @@ namespace Installation.Controls
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.rtb_licenseMessage = new Installation.Controls.InformationRichTextBox();
+			this.rtb_licenseMessage = new global::Installation.Controls.InformationRichTextBox();
 			this.SuspendLayout();
 			// 
 			// rtb_licenseMessage

@@ -35,7 +35,7 @@ namespace Installation.Controls
 			bu_createNewSite.Visible = ConfigurationFactory.Current.AllowCreateNewWebSite;
 			if ( ConfigurationFactory.Current.InstallSettings_PromptForLicenseFile )
 			{
-				_selectLicenseStep = new Installation.Steps.SelectLicenseStep() ;
+				_selectLicenseStep = new global::Installation.Steps.SelectLicenseStep() ;
 			}
 			else if ( ConfigurationFactory.Current.InstallSettings_SelectCustomDatabase )
 			{
@@ -547,7 +547,7 @@ namespace Installation.Controls
 						try 
 						{
 							ArrayList failedCopies = new ArrayList(); 
-							Se.AlteTec.IO.IOUtil.CopyDirectory( System.Windows.Forms.Application.StartupPath + "\\Files\\www" , InstallationHelper.SelectedWebFolder.PhysicalPath , true , true, failedCopies );
+							Se.AlteTec.IO.IOUtil.CopyDirectory( System.IO.Path.Combine( System.Windows.Forms.Application.StartupPath, "Files", "www" ) , InstallationHelper.SelectedWebFolder.PhysicalPath , true , true, failedCopies );
 							if ( failedCopies.Count > 0 )
 							{							
 								string errorMessage = failedCopies.Count.ToString() + " files failed to copy:" ;

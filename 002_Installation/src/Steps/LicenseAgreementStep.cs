@@ -6,10 +6,8 @@ using Installation.Configuration;
 
 using Se.AlteTec.Event;
 using Se.AlteTec.Threading;
-using Se.AlteTec.Command;
 
 using Se.AlteTec.Installation;
-using Se.AlteTec.Xml;
 using Se.AlteTec.License;
 
 namespace Installation.Steps
