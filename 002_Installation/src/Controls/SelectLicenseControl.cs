@@ -55,7 +55,7 @@ namespace Installation.Controls
 			// 
 			this.bu_browseLicenseFile.Location = new System.Drawing.Point(296, 16);
 			this.bu_browseLicenseFile.Name = "bu_browseLicenseFile";
-			this.bu_browseLicenseFile.Size = new System.Drawing.Size(88, 20);
+			this.bu_browseLicenseFile.Size = new System.Drawing.Size(88, 23);
 			this.bu_browseLicenseFile.TabIndex = 2;
 			this.bu_browseLicenseFile.Text = "Browse...";
 			this.bu_browseLicenseFile.Click += new System.EventHandler(this.bu_browseLicenseFile_Click);
