@@ -1,0 +1,13 @@
+using EPiServer.Web.PropertyControls;
+
+namespace ImageStoreNET.Developer.WebControls
+{
+	/// <summary>
+	/// Edits the comma separated file ids that a PropertyQuasaRoFileList holds.
+	/// The value is typed or posted in the edit field; the file picker dialog is not part of this
+	/// assembly.
+	/// </summary>
+	public class PropertyFileListControl : PropertyStringControl
+	{
+	}
+}
