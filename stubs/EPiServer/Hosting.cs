@@ -1,0 +1,164 @@
+// Stand-in for the EPiServer CMS 5 host: the file system of the CMS (unified files and directories),
+// served by a virtual path provider over folders of the web site. Its roots are the appSetting
+// "EPiServer.FileRoots" (comma separated virtual paths, default "/Global/"); the provider is
+// registered when the site starts. The stand-in keeps no versions: a check-in only closes the edit.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+
+[assembly: PreApplicationStartMethod(typeof(EPiServer.Web.Hosting.UnifiedVirtualPathProvider), "Register")]
+
+namespace EPiServer.Web.Hosting
+{
+    public interface IVersioningFile
+    {
+        void CheckOut();
+        void CheckIn(string comment);
+    }
+
+    public class UnifiedDirectory : VirtualDirectory
+    {
+        private readonly string _physicalPath;
+
+        public UnifiedDirectory(string virtualPath, string physicalPath) : base(virtualPath)
+        {
+            _physicalPath = physicalPath;
+        }
+
+        public override IEnumerable Directories
+        {
+            get
+            {
+                List<UnifiedDirectory> list = new List<UnifiedDirectory>();
+                foreach (string path in Directory.GetDirectories(_physicalPath))
+                    list.Add(new UnifiedDirectory(VirtualPath + Path.GetFileName(path) + "/", path));
+                return list;
+            }
+        }
+
+        public override IEnumerable Files
+        {
+            get
+            {
+                List<UnifiedFile> list = new List<UnifiedFile>();
+                foreach (string path in Directory.GetFiles(_physicalPath))
+                    list.Add(new UnifiedFile(VirtualPath + Path.GetFileName(path), path));
+                return list;
+            }
+        }
+
+        public override IEnumerable Children
+        {
+            get
+            {
+                ArrayList list = new ArrayList((ICollection)Directories);
+                list.AddRange((ICollection)Files);
+                return list;
+            }
+        }
+
+        public UnifiedDirectory CreateSubdirectory(string name)
+        {
+            string path = Path.Combine(_physicalPath, name);
+            Directory.CreateDirectory(path);
+            return new UnifiedDirectory(VirtualPath + name + "/", path);
+        }
+
+        /// <summary>A new empty file in this directory.</summary>
+        public UnifiedFile CreateFile(string name)
+        {
+            string path = Path.Combine(_physicalPath, name);
+            File.WriteAllBytes(path, new byte[0]);
+            return new UnifiedFile(VirtualPath + name, path);
+        }
+    }
+
+    public class UnifiedFile : VirtualFile
+    {
+        private readonly string _physicalPath;
+
+        public UnifiedFile(string virtualPath, string physicalPath) : base(virtualPath)
+        {
+            _physicalPath = physicalPath;
+        }
+
+        public override Stream Open()
+        {
+            return File.OpenRead(_physicalPath);
+        }
+
+        public Stream Open(FileMode mode, FileAccess access)
+        {
+            return new FileStream(_physicalPath, mode, access);
+        }
+    }
+
+    /// <summary>Serves the unified files and directories under the file roots; other paths go to the provider before it.</summary>
+    public class UnifiedVirtualPathProvider : VirtualPathProvider
+    {
+        private readonly List<string> _roots = new List<string>();
+
+        public UnifiedVirtualPathProvider()
+        {
+            string roots = ConfigurationManager.AppSettings["EPiServer.FileRoots"] ?? "/Global/";
+            foreach (string root in roots.Split(','))
+            {
+                if (root.Trim().Length > 0)
+                    _roots.Add(VirtualPathUtility.AppendTrailingSlash(VirtualPathUtility.ToAbsolute(root.Trim())));
+            }
+        }
+
+        public static void Register()
+        {
+            UnifiedVirtualPathProvider provider = new UnifiedVirtualPathProvider();
+            foreach (string root in provider._roots)
+                Directory.CreateDirectory(HostingEnvironment.MapPath(root));
+            HostingEnvironment.RegisterVirtualPathProvider(provider);
+        }
+
+        private string MapPath(string virtualPath)
+        {
+            string absolute = VirtualPathUtility.ToAbsolute(virtualPath);
+            foreach (string root in _roots)
+            {
+                if (VirtualPathUtility.AppendTrailingSlash(absolute).StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                    return HostingEnvironment.MapPath(absolute);
+            }
+            return null;
+        }
+
+        public override bool DirectoryExists(string virtualDir)
+        {
+            string path = MapPath(virtualDir);
+            return path != null ? Directory.Exists(path) : Previous.DirectoryExists(virtualDir);
+        }
+
+        public override bool FileExists(string virtualPath)
+        {
+            string path = MapPath(virtualPath);
+            return path != null ? File.Exists(path) : Previous.FileExists(virtualPath);
+        }
+
+        /// <summary>The unified directory, or null when it does not exist.</summary>
+        public override VirtualDirectory GetDirectory(string virtualDir)
+        {
+            string path = MapPath(virtualDir);
+            if (path == null)
+                return Previous.GetDirectory(virtualDir);
+            return Directory.Exists(path) ? new UnifiedDirectory(VirtualPathUtility.AppendTrailingSlash(VirtualPathUtility.ToAbsolute(virtualDir)), path) : null;
+        }
+
+        /// <summary>The unified file, or null when it does not exist.</summary>
+        public override VirtualFile GetFile(string virtualPath)
+        {
+            string path = MapPath(virtualPath);
+            if (path == null)
+                return Previous.GetFile(virtualPath);
+            return File.Exists(path) ? new UnifiedFile(VirtualPathUtility.ToAbsolute(virtualPath), path) : null;
+        }
+    }
+}
