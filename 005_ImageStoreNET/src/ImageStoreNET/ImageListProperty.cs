@@ -61,8 +61,9 @@ namespace ImageStoreNET {
             DataObjectList list = new DataObjectList();
             MetaDataList metaList = new MetaDataList();
 
-            // Get the options of this image list
-            bool listIsEditable = DataFactory.Instance.GetImageList( imageListID, out cols, out imgPerRow, out optionValue );
+            // Get the options of this image list; the editor's number of columns is the number of
+            // images per row.
+            bool listIsEditable = DataFactory.Instance.GetImageList( imageListID, out imgPerRow, out cols, out optionValue );
 
             // Get the images for this image list
             if( listIsEditable ) {

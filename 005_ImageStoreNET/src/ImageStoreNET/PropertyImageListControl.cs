@@ -191,7 +191,7 @@ namespace ImageStoreNET
 
 		public override void ApplyEditChanges()
         {            
-            this.SetValue(this.hi_propertyId.Value + "1");
+            this.SetValue(this.hi_propertyId.Value);
         }
         #endregion //public overrides
 

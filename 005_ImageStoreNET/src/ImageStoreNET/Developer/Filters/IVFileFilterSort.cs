@@ -48,8 +48,9 @@ namespace ImageStoreNET.Developer.Filters {
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="ImageStoreNET.Developer.Filters.IVFileFilterEventArgs"/> instance containing the event data.</param>
         public void Filter( object sender, IVFileFilterEventArgs e ) {
-            // Sorts in place using this object's criteria.
-            e.Files.Sort( this );
+            // Sorts in place using this object's criteria; None leaves the order as it is.
+            if( SortBy != IVFileSortBy.None )
+                e.Files.Sort( this );
         }
 
         /// <summary>
