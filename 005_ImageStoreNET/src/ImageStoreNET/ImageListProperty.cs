@@ -10,8 +10,6 @@ using ImageStoreNET.Classes.Handlers;
 using ImageStoreNET.Classes.Util;
 using EPiServer;
 using EPiServer.Core;
-using ImageStoreNET.Workflows;
-using ImageStoreNET.Workflows.DefaultActivities;
 using DataFactory = ImageStoreNET.Classes.Data.DataFactory;
 
 namespace ImageStoreNET {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using ImageStoreNET.WS;
+using CacheClient = ImageStoreNET.Admin.TestClient;
 
 namespace ImageStoreNET.Classes.Data
 {

@@ -17,7 +17,6 @@ namespace QuasaRo.EPiServer5.Data {
 	using EPiServer.Web.Hosting;
 
 	using ImageStoreNET.Classes.Data;
-	using ImageStoreNET.Classes.Image;
 	using ImageStoreNET.Classes.Handlers;
 	using ImageStoreNET.Classes.Util;
 	using ImageStoreNET.CMS.Data;
