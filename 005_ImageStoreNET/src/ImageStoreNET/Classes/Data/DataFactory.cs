@@ -10,6 +10,7 @@ using Mono.Data.Sqlite;
 using ImageStoreNET.CMS;
 using ImageStoreNET.CMS.Data;
 using ImageStoreNET.CMS.EPiServerInterfaces;
+using ImageStoreNET.Developer;
 using QuasaRo.EPiServer5;
 
 namespace ImageStoreNET.Classes.Data
@@ -483,9 +484,21 @@ namespace ImageStoreNET.Classes.Data
         {
             FileInfo file = new FileInfo(Path.Combine(ImageFolder.FullName, filename));
             if (!file.Exists) throw new FileNotFoundException("The file is not in the image folder", file.FullName);
-            return Insert("INSERT INTO DataObject (AlbumId, Filename, OriginalFilename, DateAdded, PhysicalFileSize) VALUES (@album, @name, @original, @date, @size)",
+            int width = 0, height = 0;
+            try
+            {
+                using (System.Drawing.Image image = System.Drawing.Image.FromFile(file.FullName))
+                {
+                    width = image.Width;
+                    height = image.Height;
+                }
+            }
+            catch (Exception) { } // not a picture: no size
+            int id = Insert("INSERT INTO DataObject (AlbumId, Filename, OriginalFilename, DateAdded, PhysicalFileSize, Width, Height) VALUES (@album, @name, @original, @date, @size, @width, @height)",
                 "@album", albumId, "@name", filename, "@original", originalFilename,
-                "@date", dateAdded.ToString(DateFormat, CultureInfo.InvariantCulture), "@size", file.Length);
+                "@date", dateAdded.ToString(DateFormat, CultureInfo.InvariantCulture), "@size", file.Length, "@width", width, "@height", height);
+            IEventFactory.AfterAddFile(new IVDataEventArgs(id));
+            return id;
         }
 
         #endregion
@@ -536,6 +549,7 @@ namespace ImageStoreNET.Classes.Data
                     new object[] { "@id", dataObjectId, "@category", category.Id }));
             }
             ExecuteAll(statements);
+            IEventFactory.AfterUpdateFile(new IVDataEventArgs(dataObjectId));
         }
 
         #endregion
@@ -556,7 +570,7 @@ namespace ImageStoreNET.Classes.Data
             get
             {
                 MetaDataList fields = new MetaDataList();
-                foreach (MetaData field in Query("SELECT * FROM MetaData ORDER BY SortOrder, Id", ReadMetaData)) fields.Add(field);
+                foreach (MetaData metaDataField in Query("SELECT * FROM MetaData ORDER BY SortOrder, Id", ReadMetaData)) fields.Add(metaDataField);
                 return fields;
             }
         }
@@ -605,6 +619,7 @@ namespace ImageStoreNET.Classes.Data
                     new object[] { "@id", dataObjectId, "@field", field.MetaDataId, "@value", field.Value }));
             }
             ExecuteAll(statements);
+            IEventFactory.AfterUpdateFile(new IVDataEventArgs(dataObjectId));
         }
 
         #endregion
@@ -653,7 +668,8 @@ namespace ImageStoreNET.Classes.Data
         /// </summary>
         public void UpdateAlbum(Album album)
         {
-            if (album.Id > 0)
+            bool isNew = album.Id <= 0;
+            if (!isNew)
             {
                 Execute("UPDATE Album SET Name = @name, ParentAlbumId = @parent WHERE Id = @id", "@name", album.Name, "@parent", album.ParentAlbumId, "@id", album.Id);
             }
@@ -669,6 +685,8 @@ namespace ImageStoreNET.Classes.Data
                     new object[] { "@id", album.Id, "@field", field.MetaDataId }));
             }
             ExecuteAll(statements);
+            if (isNew) IEventFactory.NewAlbum(new IVDataEventArgs(album.Id));
+            else IEventFactory.UpdateAlbum(new IVDataEventArgs(album.Id));
         }
 
         #endregion
@@ -678,7 +696,7 @@ namespace ImageStoreNET.Classes.Data
         private ConversionFormatList ReadConversionFormats(string sql, params object[] parameters)
         {
             ConversionFormatList formats = new ConversionFormatList();
-            foreach (ConversionFormat format in Query(sql, r => new ConversionFormat(Int(r, "Id"), Text(r, "Name"), (Util.ConversionFormatTypes)Int(r, "ConversionFormatType"),
+            foreach (ConversionFormat format in Query(sql, r => new ConversionFormat(Int(r, "Id"), Text(r, "Name"), (ImageStoreNET.Classes.Util.ConversionFormatTypes)Int(r, "ConversionFormatType"),
                 Int(r, "Height"), Int(r, "Width"), Int(r, "Dpi"), Bool(r, "KeepAspectRatio"), Bool(r, "UnsharpMask"), Bool(r, "IsSystemFormat"),
                 Text(r, "ICCProfile"), Int(r, "CompressionQuality")), parameters))
             {
