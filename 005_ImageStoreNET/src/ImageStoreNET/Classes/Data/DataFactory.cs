@@ -13,6 +13,9 @@ using ImageStoreNET.CMS.EPiServerInterfaces;
 using ImageStoreNET.Developer;
 using QuasaRo.EPiServer5;
 
+// The tests start the factory on their own settings through DataFactory.Configure.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace ImageStoreNET.Classes.Data
 {
     /// <summary>
