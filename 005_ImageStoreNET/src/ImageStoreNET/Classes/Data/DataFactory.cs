@@ -480,8 +480,8 @@ namespace ImageStoreNET.Classes.Data
         }
 
         /// <summary>
-        /// Records a file that lies in the image folder under filename, in the given album, and
-        /// gives its new id.
+        /// Records a file that lies in the image folder under filename, in the given album, gives
+        /// its new id and raises AfterAddFile.
         /// </summary>
         public int ImportFileIntoDatabase(string filename, string originalFilename, DateTime dateAdded, int albumId)
         {
@@ -540,7 +540,7 @@ namespace ImageStoreNET.Classes.Data
         }
 
         /// <summary>
-        /// Replaces the categories of a file.
+        /// Replaces the categories of a file and raises AfterUpdateFile.
         /// </summary>
         public void UpdateImageCategories(int dataObjectId, CategoryList categories)
         {
@@ -610,7 +610,8 @@ namespace ImageStoreNET.Classes.Data
         }
 
         /// <summary>
-        /// Replaces the metadata values of a file with the fields and values of the list.
+        /// Replaces the metadata values of a file with the fields and values of the list and raises
+        /// AfterUpdateFile.
         /// </summary>
         public void UpdateImageMetadata(int dataObjectId, MetaDataList metaData)
         {
@@ -667,7 +668,8 @@ namespace ImageStoreNET.Classes.Data
         }
 
         /// <summary>
-        /// Stores an album with its metadata fields; a new one (id 0 or less) gets its id set.
+        /// Stores an album with its metadata fields; a new one (id 0 or less) gets its id set. Raises
+        /// NewAlbum or UpdateAlbum.
         /// </summary>
         public void UpdateAlbum(Album album)
         {
