@@ -286,8 +286,8 @@ namespace ImageStoreNET
 				}
 			}
 
-			// A stored reference matched by page, version, property and URL is unchanged, so it is
-			// dropped from both lists; i is stepped back because RemoveAt shifts the next item
+			// A stored reference matched by page, version, property, URL and image is unchanged, so
+			// it is dropped from both lists; i is stepped back because RemoveAt shifts the next item
 			// into this slot.
 			for (int i = 0; i < oldImages.Count; i++)
 			{
@@ -298,7 +298,7 @@ namespace ImageStoreNET
 					oldImage.PageDefinitionId,
 					oldImage.Url);
 
-				if (foundImage != null)
+				if (foundImage != null && foundImage.ImageId == oldImage.ImageId)
 				{
 					images.Remove(foundImage);
 					oldImages.RemoveAt(i);
