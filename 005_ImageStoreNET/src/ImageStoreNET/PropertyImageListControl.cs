@@ -526,6 +526,19 @@ namespace ImageStoreNET
                 }
             }
         }
+
+        /// <summary>
+        /// Drops the save handlers at the end of the request, so that this control does not act on
+        /// later saves of other pages.
+        /// </summary>
+        protected override void OnUnload(EventArgs e)
+        {
+            EPiServer.DataFactory.Instance.SavingPage -= new EPiServer.PageEventHandler(SavingPage);
+            EPiServer.DataFactory.Instance.SavedPage -= new EPiServer.PageEventHandler(SavedPage);
+            EPiServer.DataFactory.Instance.CreatingPage -= new EPiServer.PageEventHandler(SavingPage);
+            EPiServer.DataFactory.Instance.CreatedPage -= new EPiServer.PageEventHandler(SavedPage);
+            base.OnUnload(e);
+        }
         #endregion //protected overrides
 
     }
