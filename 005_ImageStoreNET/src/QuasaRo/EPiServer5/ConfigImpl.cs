@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Web;
 using EPiServer.Core;
 using ImageStoreNET.CMS.EPiServerInterfaces;
@@ -17,7 +16,7 @@ namespace QuasaRo.EPiServer5
 
         public string Translate(string key, string fallBack)
         {
-            return LanguageManager.Instance.TranslateFallback(key, fallBack, CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
+            return LanguageManager.Instance.TranslateFallback(key, fallBack);
         }
     }
 }
