@@ -110,6 +110,17 @@ namespace Tests.ImageStoreNET
             tree.DataBind();
             Assert.Equal("[Root](Press;*Staff;)", Render(tree));
 
+            // A page property can name the top album; ExpandAll opens every album below it.
+            PageData page = new PageData();
+            page.Property.Add("Album", new PropertyNumber(_press.Id));
+            EPiServer.PageBase host = new EPiServer.PageBase();
+            host.CurrentPage = page;
+            host.Controls.Add(tree);
+            tree.AlbumProperty = "Album";
+            tree.ExpandAll = true;
+            tree.DataBind();
+            Assert.Equal("[Press](Logos;)", Render(tree));
+
             Assert.Equal(4, IVDataFactory.GetCompleteAlbumTree(1, -1).Count);
             Assert.Equal(3, IVDataFactory.GetCompleteAlbumTree(1, 1).Count);
             Assert.Equal(0, IVDataFactory.GetCompleteAlbumTree(999, -1).Count);
