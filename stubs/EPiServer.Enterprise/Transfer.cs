@@ -49,7 +49,7 @@ namespace EPiServer.Enterprise
                         raw.Name = property.Name;
                         raw.DisplayName = property.Name;
                         raw.TypeName = property.GetType().FullName;
-                        raw.Value = property.IsNull ? null : property.ToString();
+                        raw.Value = property.Value == null ? null : property.ToString();
                         TransformPropertyEventArgs e = new TransformPropertyEventArgs(raw, null);
                         OnExportProperty(e);
                         XmlElement element = document.CreateElement("property");

@@ -29,22 +29,6 @@ namespace EPiServer.Core
         {
             return pageLink == null || pageLink.ID <= 0;
         }
-
-        public override bool Equals(object obj)
-        {
-            PageReference other = obj as PageReference;
-            return other != null && other.ID == ID && other.WorkID == WorkID;
-        }
-
-        public override int GetHashCode()
-        {
-            return ID * 397 ^ WorkID;
-        }
-
-        public override string ToString()
-        {
-            return WorkID > 0 ? ID + "_" + WorkID : ID.ToString(CultureInfo.InvariantCulture);
-        }
     }
 
     public class PageData
@@ -157,11 +141,6 @@ namespace EPiServer.Core
         public bool IsPropertyData { get; set; }
 
         public abstract object Value { get; set; }
-
-        public bool IsNull
-        {
-            get { return Value == null; }
-        }
 
         /// <summary>The control that shows and edits this property.</summary>
         public abstract IPropertyControl CreatePropertyControl();

@@ -41,12 +41,7 @@ namespace EPiServer.Core
             set { _instance = value; }
         }
 
-        /// <summary>The text of the key in the current UI language, else in English, else a "missing text" note.</summary>
-        public string Translate(string key)
-        {
-            return TranslateFallback(key, "[Missing text '" + key + "']");
-        }
-
+        /// <summary>The text of the key in the current UI language, else in English, else the fallback.</summary>
         public string TranslateFallback(string key, string fallback)
         {
             string text = Find(key, CultureInfo.CurrentUICulture.TwoLetterISOLanguageName) ?? Find(key, "en");
