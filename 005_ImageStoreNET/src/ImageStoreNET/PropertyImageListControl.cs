@@ -191,7 +191,7 @@ namespace ImageStoreNET
 
 		public override void ApplyEditChanges()
         {            
-            this.SetValue(this.hi_propertyId.Value + "1");
+            this.SetValue(this.hi_propertyId.Value);
         }
         #endregion //public overrides
 
@@ -525,6 +525,19 @@ namespace ImageStoreNET
                     this.tb_nrOfCols.Text = this.Page.Request[this.tb_nrOfCols.UniqueID];
                 }
             }
+        }
+
+        /// <summary>
+        /// Drops the save handlers at the end of the request, so that this control does not act on
+        /// later saves of other pages.
+        /// </summary>
+        protected override void OnUnload(EventArgs e)
+        {
+            EPiServer.DataFactory.Instance.SavingPage -= new EPiServer.PageEventHandler(SavingPage);
+            EPiServer.DataFactory.Instance.SavedPage -= new EPiServer.PageEventHandler(SavedPage);
+            EPiServer.DataFactory.Instance.CreatingPage -= new EPiServer.PageEventHandler(SavingPage);
+            EPiServer.DataFactory.Instance.CreatedPage -= new EPiServer.PageEventHandler(SavedPage);
+            base.OnUnload(e);
         }
         #endregion //protected overrides
 
