@@ -144,7 +144,7 @@ namespace Tests.ImageStoreNET
             Assert.Equal("b.jpg", file.Title);
             Assert.Equal("Logos", file.AlbumName);
             Assert.Equal("Brand", file.Categories[0].Name);
-            Assert.Equal(print.ConversionFormatId, file.ConversionFormats["PRINT"].Id);
+            Assert.Equal("Print", file.ConversionFormats["PRINT"].Name);
             Assert.Null(file.ConversionFormats["Web"]);
             Assert.Equal("Logos/b.jpg [" + _b + "]", new PageImpl().GetAlbumAndName(_b));
 
