@@ -32,6 +32,7 @@ http {
 CONF
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 # The component's log (trace) goes to the server's error output.
+cd "$site"
 MONO_TRACE_LISTENER=Console.Error fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:$((port+1)) &
 nginx -e "$run/error.log" -c "$run/nginx.conf" -g 'daemon off;' &
 echo "Serving $site on http://127.0.0.1:$port/"
