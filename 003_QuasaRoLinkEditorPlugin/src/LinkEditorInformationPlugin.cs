@@ -67,9 +67,9 @@ namespace QuasaRoLinkEditorPlugin
       {
          get
          {
-            // ub is used without a null check. The url != null guard covers this, because url is
-            // only ever assigned when ub parsed successfully.
-            if( _displayValue == null && url != null )
+            // Skipped until ValidateURL has succeeded; a later failed ValidateURL keeps url but
+            // sets ub to null.
+            if( _displayValue == null && url != null && ub != null )
             {
                if( ub.Id > 0 )
                {

@@ -7,7 +7,9 @@ namespace DradeRa.Edit.Beldavia.DradeRa
     public enum BeldaviaLinkEditorPluginType
     {
         Information = 1,
-        Target = 2
+        Target = 2,
+        ContentImage = Information,
+        ContentLink = Target
     }
 
     public enum BeldaviaLinkEditorPluginTargetArea
@@ -15,6 +17,8 @@ namespace DradeRa.Edit.Beldavia.DradeRa
         WebbPage = 1,
         File = 2,
         MailTo = 3,
+        AllowedAreas = 4,
+        ContentLinks = 5,
         /// <summary>
         /// Value 255 sits apart from the numbered areas, so new areas can be added below it without
         /// renumbering.
