@@ -22,6 +22,8 @@ namespace Tests.ImageStoreNET {
             settings["ImageStoreNET.ConnectionString"] = "Data Source=" + Path.Combine(Folder, "imagebank.db");
             settings["ImageStoreNET.ImageFolder"] = Path.Combine(Folder, "images");
             settings["ImageStoreNET.MaxImageWidth"] = "150";
+            settings["ImageStoreNET.ExportQuasaRoProperties"] = "true";
+            settings["ImageStoreNET.MirroringVirtualPath"] = "/Global/Mirroring/";
             DataFactory.Configure(settings);
         }
 

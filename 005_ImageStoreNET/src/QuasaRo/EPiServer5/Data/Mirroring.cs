@@ -588,9 +588,10 @@ namespace QuasaRo.EPiServer5.Data {
 			object o = packageField.GetValue(de);
 			ZipPackage package = o as ZipPackage;
 
-			// Parts are stored uncompressed. CreatePart throws if a part with this URI already
-			// exists.
-			ZipPackagePart zipPart = (ZipPackagePart)package.CreatePart(new Uri(virtualFilename, UriKind.Relative), contentType, CompressionOption.NotCompressed);
+			// Parts are stored uncompressed. An image shown by several properties is written to the
+			// part that its first export made.
+			Uri partUri = new Uri(virtualFilename, UriKind.Relative);
+			ZipPackagePart zipPart = (ZipPackagePart)(package.PartExists(partUri) ? package.GetPart(partUri) : package.CreatePart(partUri, contentType, CompressionOption.NotCompressed));
 
 			return zipPart;
 		}
@@ -613,10 +614,10 @@ namespace QuasaRo.EPiServer5.Data {
 				// plus the package file name; a file of that name with the same size is taken to
 				// be the same image.
 				filename = "imp_" + imageFileName.Substring(imageFileName.LastIndexOf("/") + 1);
-				ValidatePath(folder, folder + "\\" + filename);
+				ValidatePath(folder, Path.Combine(folder, filename));
 
-				if(File.Exists(folder + "\\" + filename)) {
-					FileInfo fi = new FileInfo(folder + "\\" + filename);
+				if(File.Exists(Path.Combine(folder, filename))) {
+					FileInfo fi = new FileInfo(Path.Combine(folder, filename));
 					if(fi.Length == fileSize) {
 						return filename;
 					}
@@ -645,13 +646,13 @@ namespace QuasaRo.EPiServer5.Data {
 			}
 
 			// If no id's was returned, get a new name for the file
-			while(DataFactory.Instance.PathExist(filename) || File.Exists(folder + "\\" + filename)) {
+			while(DataFactory.Instance.PathExist(filename) || File.Exists(Path.Combine(folder, filename))) {
 				string ext = filename.Substring(filename.LastIndexOf("."));
 				filename = IOUtil.RandomizeFilename(20) + ext;
 			}
 
-			ValidatePath(folder, folder + "\\" + filename);
-			FileInfo file = new FileInfo(folder + "\\" + filename);
+			ValidatePath(folder, Path.Combine(folder, filename));
+			FileInfo file = new FileInfo(Path.Combine(folder, filename));
 			FileStream fs = file.OpenWrite();
 
 			Stream inZipPart = zipPart.GetStream();

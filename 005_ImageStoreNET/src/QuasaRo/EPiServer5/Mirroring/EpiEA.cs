@@ -58,12 +58,13 @@ namespace QuasaRo.EPiServer5.Mirroring
                 currentValue = currentValue.Substring(0, currentValue.IndexOf("exp:") - 1);
             }
             string additionalValue = "";
-            // Everything from the first '?' onward is kept aside and appended unchanged after the
-            // rewritten url, so any query part and "~"-separated fields survive the id change.
-            if (currentValue.Contains("?"))
+            // Everything from the first '?' or '~' onward is kept aside and appended after the
+            // rewritten url, so any query part and the "~id~alt" fields survive the id change.
+            int rest = currentValue.IndexOfAny(new char[] { '?', '~' });
+            if (rest >= 0)
             {
-                additionalValue = currentValue.Substring(currentValue.IndexOf("?"));
-                currentValue = currentValue.Substring(0, currentValue.IndexOf("?"));
+                additionalValue = currentValue.Substring(rest);
+                currentValue = currentValue.Substring(0, rest);
             }
 
             UrlBuilder url = UrlBuilder.ParseUrl(currentValue);
