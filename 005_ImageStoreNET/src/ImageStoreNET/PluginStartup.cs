@@ -95,6 +95,9 @@ namespace ImageStoreNET
 					ExportPropertyEvent.AddEventHandler(MirroringDataExporterObj, new EventHandler<TransformPropertyEventArgs>(DataExporter_ExportPropertyEvent));
 					ImportPropertyEvent.AddEventHandler(MirroringDataImporterObj, new EventHandler<TransformPropertyEventArgs>(DataImporter_ImportPropertyEvent));
 				}
+
+			// The maintenance jobs are registered, or repaired, once each time the module starts.
+			RegisterScheduleJobs();
 		}
 
         /// <summary>
@@ -118,6 +121,7 @@ namespace ImageStoreNET
 			DataFactory.Instance.CreatedPage -= QuasaRo_OnSavedPageHandler;
 			DataFactory.Instance.SavedPage -= QuasaRo_OnSavedPageHandler;
 			DataFactory.Instance.DeletedPage -= QuasaRo_OnDeletedPageHandler;
+			DataFactory.Instance.SavingPage -= QuasaRo_OnSavePageHandler;
 
 			// Removing a freshly created delegate works because delegate equality compares the
 			// target and method, not the instance.
