@@ -144,7 +144,8 @@ namespace EPiServer.Web
             public override void Close()
             {
                 byte[] html = _encoding.GetBytes(_rewriter.RewriteHtml(_encoding.GetString(ToArray())));
-                _output.Write(html, 0, html.Length);
+                if (html.Length > 0)
+                    _output.Write(html, 0, html.Length);
                 _output.Close();
                 base.Close();
             }
