@@ -36,7 +36,7 @@ namespace Tests.LinkEditor
             return "/ImageStoreNET/Images/id_" + id + "/QuasaRoHandler.aspx";
         }
 
-        private const string EditedImageUrl = "/ImageStoreNET/Images/f_edited_4.jpg/QuasaRoHandler.aspx";
+        private const string EditedImageUrl = "/ImageStoreNET/Images/filename_edited_4.jpg/QuasaRoHandler.aspx";
 
         /// <summary>A plug-in on an image-bank URL, an edited image's URL and a URL of another site.</summary>
         private void AssertPluginWorks(IBeldaviaLinkEditorPlugin plugin, string name, int dialogMode)

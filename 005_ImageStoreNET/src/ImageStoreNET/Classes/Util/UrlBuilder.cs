@@ -83,7 +83,7 @@ namespace ImageStoreNET.Classes.Util
             bool isNumber = int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number);
             switch (name)
             {
-                case "f": Filename = value; return true;
+                case "filename": Filename = value; return true;
                 case "icc": ICCProfile = value; return true;
                 case "id": Id = number; break;
                 case "st": StorageType = (ImageStorageTypes)number; break;
@@ -123,7 +123,7 @@ namespace ImageStoreNET.Classes.Util
         {
             StringBuilder url = new StringBuilder(_prefix ?? DataFactory.Instance.IConfig.RootDir() + Folder);
             Append(url, "id", Id > 0, Id);
-            Append(url, "f", !string.IsNullOrEmpty(Filename), Escape(Filename));
+            Append(url, "filename", !string.IsNullOrEmpty(Filename), Escape(Filename));
             Append(url, "st", StorageType != ImageStorageTypes.Database, (int)StorageType);
             Append(url, "cf", ConversionFormatId > 0, ConversionFormatId);
             Append(url, "s", Scope != ImageScopes.None, (int)Scope);
