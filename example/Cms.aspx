@@ -48,7 +48,7 @@
             if (name == "Picture" && !Editing)
             {
                 field.Attributes["imagewidth"] = "200";
-                field.Attributes["imageformat"] = "Png";
+                field.Attributes["imageformat"] = "Jpeg";
                 field.Attributes["class"] = "picture";
             }
             properties.Controls.Add(field);
