@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="ImageStoreNET.WS.AuthenticationService, ImageStoreNET" %>
