@@ -93,6 +93,8 @@ namespace Tests.ImageStoreNET
             page.Property["Picture"].Value = "/ImageStoreNET/Images/id_" + _logo + "/QuasaRoHandler.aspx~" + _logo + "~Our logo";
             page.Property.Add("Files", new PropertyQuasaRoFileList());
             page.Property["Files"].Value = _logo + "," + _photo;
+            // An empty image-bank property goes out and comes back empty.
+            page.Property.Add("Link", new PropertyQuasaRoURL());
             page.Property.Add("MainBody", new PropertyXhtmlString());
             page.Property["MainBody"].Value = "<p>See <img src=\"/ImageStoreNET/Images/id_" + _photo + "/w_40/QuasaRoHandler.aspx\" alt=\"x\" /></p>";
             return Pages.Instance.Save(page, SaveAction.Publish);
@@ -149,6 +151,7 @@ namespace Tests.ImageStoreNET
                 Assert.Equal(new[] { 2, 3 }, new[] { logo, photo });
                 Assert.Equal("/ImageStoreNET/Images/id_2/QuasaRoHandler.aspx~2~Our logo", page["Picture"]);
                 Assert.Equal("2,3,", page["Files"]);
+                Assert.Null(page["Link"]);
                 Assert.Equal("<p>See <img src=\"/ImageStoreNET/Images/id_3/w_40/QuasaRoHandler.aspx\" alt=\"x\" /></p>", page["MainBody"]);
 
                 DataObject file;

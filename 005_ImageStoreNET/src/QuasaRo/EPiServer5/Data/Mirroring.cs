@@ -111,8 +111,8 @@ namespace QuasaRo.EPiServer5.Data {
 					IMirroringProperty mp = MirroringPropertyFactory.GetProperty(e.PropertySource);
 
 					// Each pass imports one referenced image and writes its new id back; the loop
-					// ends when the property reports that all references are imported.
-					while (mp != null && !mp.IsImported(e.PropertySource)) {
+					// ends when the property reports that all references are imported; an empty property has none.
+					while (mp != null && e.PropertySource.Value != null && !mp.IsImported(e.PropertySource)) {
 						string filename = mp.GetVirtualFilename(e.PropertySource);
 
 						// A property with no file in the package still gets SetNewId with null, so
@@ -190,8 +190,8 @@ namespace QuasaRo.EPiServer5.Data {
 						IMirroringProperty mp = MirroringPropertyFactory.GetProperty(e.PropertySource);
 
 						// Each pass writes one image file and its XML record and marks it by file
-						// name, until the property reports that all references are exported.
-						if(mp != null && !mp.IsExported(e.PropertySource)) {
+						// name, until the property reports that all references are exported; an empty property has none.
+						if(mp != null && e.PropertySource.Value != null && !mp.IsExported(e.PropertySource)) {
 							do {
 								FileInfo file = mp.GetExportingFile(e.PropertySource);
 								ImageStoreNET.Classes.Data.DataObject dob = mp.GetDataObject(e.PropertySource);
