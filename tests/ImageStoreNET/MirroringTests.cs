@@ -158,6 +158,12 @@ namespace Tests.ImageStoreNET
                 DataFactory.Instance.GetDataObject(photo, out file);
                 Assert.Equal("/Press", file.Album.AlbumPath);
                 Assert.Equal("photo bytes!", File.ReadAllText(Path.Combine(DataFactory.Instance.ImageFolder.FullName, file.Filename)));
+
+                // Imported again, the images already there (same date, name and size) keep their ids.
+                package.Position = 0;
+                page = Pages.Instance.GetPage(new DataImporter(package).Import(new PageReference(1))[0]);
+                Assert.Equal("2,3,", page["Files"]);
+                Assert.Equal(3, Directory.GetFiles(DataFactory.Instance.ImageFolder.FullName).Length);
                 _database.Configure();
             }
         }
