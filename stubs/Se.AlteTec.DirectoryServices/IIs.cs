@@ -13,22 +13,17 @@ namespace Se.AlteTec.DirectoryServices.IIs
 	/// <summary>How an application runs (IIS isolation modes).</summary>
 	public enum ApplicationRunningMode
 	{
-		InProcess,
-		OutOfProcess,
 		Pooled
 	}
 
-	/// <summary>A site binding "ip:port:host name".</summary>
+	/// <summary>A site binding "ip:port:host name"; the site list keeps its port and host name.</summary>
 	public class ServerBinding
 	{
 		public ServerBinding(IPAddress ip, int port, string hostName)
 		{
-			IP = ip;
 			Port = port;
 			HostName = hostName;
 		}
-
-		public IPAddress IP { get; private set; }
 
 		public int Port { get; private set; }
 
