@@ -1,5 +1,5 @@
--- The image bank's database (SQLite). DataFactory applies this file, then the other sql/*.sql files by
--- name, when the database named by the setting ImageStoreNET.ConnectionString holds no tables yet.
+-- The image bank's database (SQLite). DataFactory applies this file when the database named by the
+-- setting ImageStoreNET.ConnectionString holds no tables yet.
 
 CREATE TABLE Album (
     Id INTEGER PRIMARY KEY AUTOINCREMENT,

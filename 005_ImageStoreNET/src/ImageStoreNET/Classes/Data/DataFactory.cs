@@ -5,7 +5,6 @@ using System.Configuration;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using Mono.Data.Sqlite;
 using ImageStoreNET.CMS;
 using ImageStoreNET.CMS.Data;
@@ -23,9 +22,9 @@ namespace ImageStoreNET.Classes.Data
     /// site's appSettings, each named "ImageStoreNET.&lt;name&gt;": ConnectionString (a SQLite connection
     /// string, e.g. "Data Source=/srv/site/App_Data/imagebank.db"), ImageFolder (where the files are
     /// kept), UserPrefix, SitePrefix, MirroringVirtualPath, ExportQuasaRoProperties, MaxImageWidth,
-    /// MaxImageHeight, AllowOverrideMaxImageSize. The database gets the schema in sql/*.sql when it is new.
+    /// MaxImageHeight, AllowOverrideMaxImageSize. The database gets the schema in sql/schema.sql when it is new.
     /// </summary>
-    public partial class DataFactory
+    public class DataFactory
     {
         private const string SettingPrefix = "ImageStoreNET.";
         private static readonly object _instanceLock = new object();
@@ -143,8 +142,7 @@ namespace ImageStoreNET.Classes.Data
         #region Database access
 
         /// <summary>
-        /// An open connection to the database; a new database first gets schema.sql, then the other
-        /// embedded sql/*.sql files in name order.
+        /// An open connection to the database; a new database first gets the embedded sql/schema.sql.
         /// </summary>
         private SqliteConnection Open()
         {
@@ -158,23 +156,10 @@ namespace ImageStoreNET.Classes.Data
                 {
                     if (Convert.ToInt32(Command(connection, "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'").ExecuteScalar()) == 0)
                     {
-                        Assembly assembly = typeof(DataFactory).Assembly;
-                        List<string> scripts = new List<string>();
-                        foreach (string name in assembly.GetManifestResourceNames())
-                        {
-                            if (name.StartsWith("sql.") && name != "sql.schema.sql") scripts.Add(name);
-                        }
-                        scripts.Sort(StringComparer.Ordinal);
-                        scripts.Insert(0, "sql.schema.sql");
                         using (SqliteTransaction transaction = connection.BeginTransaction())
+                        using (StreamReader reader = new StreamReader(typeof(DataFactory).Assembly.GetManifestResourceStream("sql.schema.sql")))
                         {
-                            foreach (string script in scripts)
-                            {
-                                using (StreamReader reader = new StreamReader(assembly.GetManifestResourceStream(script)))
-                                {
-                                    Command(connection, reader.ReadToEnd()).ExecuteNonQuery();
-                                }
-                            }
+                            Command(connection, reader.ReadToEnd()).ExecuteNonQuery();
                             transaction.Commit();
                         }
                     }
