@@ -10,7 +10,7 @@ namespace ImageStoreNET.Classes.Util
     /// <summary>
     /// An image-bank URL: {root}ImageStoreNET/Images/{settings}/QuasaRoHandler.aspx, where each
     /// setting that differs from its default is one path segment "name_value" in a fixed order:
-    /// id (file id), f (file name), st (storage), cf (conversion format), s (scopes), w, h, dpi, q
+    /// id (file id), filename (file name), st (storage), cf (conversion format), s (scopes), w, h, dpi, q
     /// (compression quality), ar_0 (aspect ratio not kept), um_1 (unsharp mask), dl_1 (download),
     /// icc (profile) and ft (format type). The settings sit in the path, so that a query such as the
     /// mirroring "?exp=" can follow the handler name.
