@@ -14,7 +14,6 @@ namespace ImageStoreNET.CMS.Data
         protected bool _isUser;
 
         public string Name { get { return _name; } }
-        public string Email { get { return _email; } }
         public bool IsUser { get { return _isUser; } }
     }
 

@@ -14,11 +14,6 @@ namespace ImageStoreNET.Developer.Core
 			_category = category;
 		}
 
-		public int Id
-		{
-			get { return _category.Id; }
-		}
-
 		public string Name
 		{
 			get { return _category.Name; }
