@@ -1,6 +1,4 @@
-// Stand-in for the EPiServer CMS 5 host: the site settings, read from the appSettings of the
-// configuration ("EPiServer.SiteDisplayName").
-using System.Configuration;
+// Stand-in for the EPiServer CMS 5 host: the site settings.
 using System.Web.Hosting;
 
 namespace EPiServer.Configuration
@@ -14,10 +12,10 @@ namespace EPiServer.Configuration
             get { return _instance; }
         }
 
-        /// <summary>The site's name; the web site's name when the configuration gives none.</summary>
+        /// <summary>The site's name: the web site's name.</summary>
         public string SiteDisplayName
         {
-            get { return ConfigurationManager.AppSettings["EPiServer.SiteDisplayName"] ?? HostingEnvironment.SiteName ?? "EPiServer"; }
+            get { return HostingEnvironment.SiteName ?? "EPiServer"; }
         }
     }
 }

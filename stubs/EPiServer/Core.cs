@@ -10,8 +10,6 @@ namespace EPiServer.Core
 {
     public class PageReference
     {
-        public static readonly PageReference EmptyReference = new PageReference(0);
-
         public PageReference(int id) : this(id, 0) { }
 
         public PageReference(int id, int workId)
@@ -35,7 +33,7 @@ namespace EPiServer.Core
     {
         private readonly PropertyDataCollection _property = new PropertyDataCollection();
 
-        public PageData() : this(PageReference.EmptyReference) { }
+        public PageData() : this(new PageReference(0)) { }
 
         public PageData(PageReference pageLink)
         {

@@ -215,8 +215,6 @@ namespace EPiServer.DataAccess
     [Flags]
     public enum SaveAction
     {
-        None = 0,
-        Save = 1,
         Publish = 4,
         ForceNewVersion = 0x80
     }

@@ -1,11 +1,9 @@
 // Stand-in for the EPiServer CMS 5 host: the file system of the CMS (unified files and directories),
-// served by a virtual path provider over folders of the web site. Its roots are the appSetting
-// "EPiServer.FileRoots" (comma separated virtual paths, default "/Global/"); the provider is
-// registered when the site starts. The stand-in keeps no versions: a check-in only closes the edit.
+// served by a virtual path provider over the folder /Global/ of the web site; the provider is
+// registered when the site starts. The stand-in keeps no versions: its files are no IVersioningFile.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Web;
 using System.Web.Hosting;
@@ -100,34 +98,19 @@ namespace EPiServer.Web.Hosting
     /// <summary>Serves the unified files and directories under the file roots; other paths go to the provider before it.</summary>
     public class UnifiedVirtualPathProvider : VirtualPathProvider
     {
-        private readonly List<string> _roots = new List<string>();
-
-        public UnifiedVirtualPathProvider()
-        {
-            string roots = ConfigurationManager.AppSettings["EPiServer.FileRoots"] ?? "/Global/";
-            foreach (string root in roots.Split(','))
-            {
-                if (root.Trim().Length > 0)
-                    _roots.Add(VirtualPathUtility.AppendTrailingSlash(VirtualPathUtility.ToAbsolute(root.Trim())));
-            }
-        }
+        private const string Root = "/Global/";
 
         public static void Register()
         {
-            UnifiedVirtualPathProvider provider = new UnifiedVirtualPathProvider();
-            foreach (string root in provider._roots)
-                Directory.CreateDirectory(HostingEnvironment.MapPath(root));
-            HostingEnvironment.RegisterVirtualPathProvider(provider);
+            Directory.CreateDirectory(HostingEnvironment.MapPath(Root));
+            HostingEnvironment.RegisterVirtualPathProvider(new UnifiedVirtualPathProvider());
         }
 
         private string MapPath(string virtualPath)
         {
             string absolute = VirtualPathUtility.ToAbsolute(virtualPath);
-            foreach (string root in _roots)
-            {
-                if (VirtualPathUtility.AppendTrailingSlash(absolute).StartsWith(root, StringComparison.OrdinalIgnoreCase))
-                    return HostingEnvironment.MapPath(absolute);
-            }
+            if (VirtualPathUtility.AppendTrailingSlash(absolute).StartsWith(Root, StringComparison.OrdinalIgnoreCase))
+                return HostingEnvironment.MapPath(absolute);
             return null;
         }
 

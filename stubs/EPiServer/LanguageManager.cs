@@ -1,10 +1,9 @@
 // Stand-in for the EPiServer CMS 5 host: translations from the language files of a folder. Each
 // *.xml file holds <languages><language id="en"><Section><Key>text</Key></Section>...</language>;
-// the key "/Section/Key" gives "text". The folder is the appSetting "EPiServer.LanguagePath"
-// (a virtual or physical path), else ~/lang in a web site, else lang beside the program.
+// the key "/Section/Key" gives "text". The folder is ~/lang in a web site, else lang beside the
+// program.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Web.Hosting;
@@ -77,12 +76,7 @@ namespace EPiServer.Core
 
         private static string DefaultFolder()
         {
-            string folder = ConfigurationManager.AppSettings["EPiServer.LanguagePath"];
-            if (string.IsNullOrEmpty(folder))
-                folder = HostingEnvironment.IsHosted ? "~/lang" : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lang");
-            if (HostingEnvironment.IsHosted && (folder.StartsWith("~") || folder.StartsWith("/")))
-                folder = HostingEnvironment.MapPath(folder);
-            return folder;
+            return HostingEnvironment.IsHosted ? HostingEnvironment.MapPath("~/lang") : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lang");
         }
     }
 }

@@ -21,12 +21,6 @@ namespace EPiServer.DataAbstraction
 
     public class ScheduledJob
     {
-        public ScheduledJob()
-        {
-            ID = Guid.Empty;
-            NextExecution = DateTime.MinValue;
-        }
-
         public Guid ID { get; set; }
         public string Name { get; set; }
         public string TypeName { get; set; }
@@ -100,20 +94,14 @@ namespace EPiServer.Scheduler
     /// <summary>
     /// The stored jobs. Every read gives fresh copies, so a job changes in the store only when saved.
     /// </summary>
-    public static class ScheduledJobStore
+    internal static class ScheduledJobStore
     {
         private static readonly object _lock = new object();
         private static readonly XmlSerializer _serializer = new XmlSerializer(typeof(List<ScheduledJob>));
         private static string _memory;
 
         /// <summary>The file of the store, or null to keep it in memory.</summary>
-        public static string FilePath { get; set; }
-
-        static ScheduledJobStore()
-        {
-            if (HostingEnvironment.IsHosted)
-                FilePath = HostingEnvironment.MapPath("~/App_Data/ScheduledJobs.xml");
-        }
+        private static readonly string FilePath = HostingEnvironment.IsHosted ? HostingEnvironment.MapPath("~/App_Data/ScheduledJobs.xml") : null;
 
         internal static List<ScheduledJob> Load()
         {

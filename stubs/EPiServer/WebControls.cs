@@ -102,24 +102,23 @@ namespace EPiServer.Web.WebControls
     using EPiServer.Web.PropertyControls;
 
     /// <summary>
-    /// Places the control of the named property of the current page (PageBase.CurrentPage, or the
-    /// page set in PageData), in view or edit mode. Its own attributes reach the property control
-    /// through AttributeSourceControl.
+    /// Places the control of the named property of the current page (PageBase.CurrentPage), in
+    /// view or edit mode. Its own attributes reach the property control through
+    /// AttributeSourceControl.
     /// </summary>
     public class Property : WebControl
     {
+        /// <summary>The control placed for the property; null when the page lacks it.</summary>
+        private IPropertyControl _propertyControl;
+
         public string PropertyName { get; set; }
         public RenderType RenderType { get; set; }
-        public PageData PageData { get; set; }
-
-        /// <summary>The control placed for the property; null when the page lacks it.</summary>
-        public IPropertyControl PropertyControl { get; private set; }
 
         public void ApplyEditChanges()
         {
             EnsureChildControls();
-            if (PropertyControl != null)
-                PropertyControl.ApplyEditChanges();
+            if (_propertyControl != null)
+                _propertyControl.ApplyEditChanges();
         }
 
         protected override void OnLoad(EventArgs e)
@@ -130,19 +129,17 @@ namespace EPiServer.Web.WebControls
 
         protected override void CreateChildControls()
         {
-            PageData page = PageData;
-            if (page == null && Page is PageBase)
-                page = ((PageBase)Page).CurrentPage;
+            PageData page = Page is PageBase ? ((PageBase)Page).CurrentPage : null;
             PropertyData property = page == null ? null : page.Property[PropertyName];
             if (property == null)
                 return;
-            PropertyControl = property.CreatePropertyControl();
-            PropertyControl.PropertyData = property;
-            PropertyControl.RenderType = RenderType;
-            PropertyDataControl dataControl = PropertyControl as PropertyDataControl;
+            _propertyControl = property.CreatePropertyControl();
+            _propertyControl.PropertyData = property;
+            _propertyControl.RenderType = RenderType;
+            PropertyDataControl dataControl = _propertyControl as PropertyDataControl;
             if (dataControl != null)
                 dataControl.AttributeSourceControl = this;
-            Controls.Add((Control)PropertyControl);
+            Controls.Add((Control)_propertyControl);
         }
 
         protected override HtmlTextWriterTag TagKey

@@ -3,7 +3,7 @@
 // licence come with the stand-in, so every licence it is asked to load is refused.
 //   <license product="..." name="...">
 //     <metadata key="LicenseNumber" value="..." />
-//     <restriction><validTo>2010-12-31</validTo><ip>10.0.0.1</ip><mac>00-11-22-33-44-55</mac></restriction>
+//     <restriction><validTo>2010-12-31</validTo><ip>127.0.0.1</ip><mac>00-11-22-33-44-55</mac></restriction>
 //     <Signature xmlns="http://www.w3.org/2000/09/xmldsig#">...</Signature>
 //   </license>
 using System;
