@@ -70,7 +70,7 @@ namespace EPiServer.Core
             copy.ParentLink = ParentLink;
             copy.PageName = PageName;
             foreach (PropertyData property in _property)
-                copy.Property.Add(property.Copy());
+                copy.Property.Add(property.Name, property.Copy());
             return copy;
         }
     }
@@ -98,17 +98,12 @@ namespace EPiServer.Core
             get { return _items.Find(delegate(PropertyData p) { return string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase); }); }
         }
 
-        public void Add(PropertyData property)
-        {
-            if (property.PageDefinitionID == 0)
-                property.PageDefinitionID = DataFactory.Instance.GetPageDefinitionID(property.Name);
-            _items.Add(property);
-        }
-
         public void Add(string name, PropertyData property)
         {
             property.Name = name;
-            Add(property);
+            if (property.PageDefinitionID == 0)
+                property.PageDefinitionID = DataFactory.Instance.GetPageDefinitionID(name);
+            _items.Add(property);
         }
 
         public IEnumerator<PropertyData> GetEnumerator()
