@@ -95,7 +95,7 @@ namespace EPiServer.Web.Hosting
         }
     }
 
-    /// <summary>Serves the unified files and directories under the file roots; other paths go to the provider before it.</summary>
+    /// <summary>Serves the unified files and directories under /Global/; other paths go to the provider before it.</summary>
     public class UnifiedVirtualPathProvider : VirtualPathProvider
     {
         private const string Root = "/Global/";
