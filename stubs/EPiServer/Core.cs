@@ -194,19 +194,17 @@ namespace EPiServer.Core
 
         public PropertyLongString(string value)
         {
-            LongString = value;
-        }
-
-        public string LongString
-        {
-            get { return _value; }
-            set { _value = string.IsNullOrEmpty(value) ? null : value; }
+            Value = value;
         }
 
         public override object Value
         {
-            get { return LongString; }
-            set { LongString = value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture); }
+            get { return _value; }
+            set
+            {
+                string text = value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+                _value = string.IsNullOrEmpty(text) ? null : text;
+            }
         }
 
         public override IPropertyControl CreatePropertyControl()
