@@ -10,8 +10,6 @@ namespace EPiServer.Core
 {
     public class PageReference
     {
-        public static readonly PageReference EmptyReference = new PageReference(0);
-
         public PageReference(int id) : this(id, 0) { }
 
         public PageReference(int id, int workId)
@@ -35,7 +33,7 @@ namespace EPiServer.Core
     {
         private readonly PropertyDataCollection _property = new PropertyDataCollection();
 
-        public PageData() : this(PageReference.EmptyReference) { }
+        public PageData() : this(new PageReference(0)) { }
 
         public PageData(PageReference pageLink)
         {
@@ -72,7 +70,7 @@ namespace EPiServer.Core
             copy.ParentLink = ParentLink;
             copy.PageName = PageName;
             foreach (PropertyData property in _property)
-                copy.Property.Add(property.Copy());
+                copy.Property.Add(property.Name, property.Copy());
             return copy;
         }
     }
@@ -100,17 +98,12 @@ namespace EPiServer.Core
             get { return _items.Find(delegate(PropertyData p) { return string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase); }); }
         }
 
-        public void Add(PropertyData property)
-        {
-            if (property.PageDefinitionID == 0)
-                property.PageDefinitionID = DataFactory.Instance.GetPageDefinitionID(property.Name);
-            _items.Add(property);
-        }
-
         public void Add(string name, PropertyData property)
         {
             property.Name = name;
-            Add(property);
+            if (property.PageDefinitionID == 0)
+                property.PageDefinitionID = DataFactory.Instance.GetPageDefinitionID(name);
+            _items.Add(property);
         }
 
         public IEnumerator<PropertyData> GetEnumerator()
@@ -201,19 +194,17 @@ namespace EPiServer.Core
 
         public PropertyLongString(string value)
         {
-            LongString = value;
-        }
-
-        public string LongString
-        {
-            get { return _value; }
-            set { _value = string.IsNullOrEmpty(value) ? null : value; }
+            Value = value;
         }
 
         public override object Value
         {
-            get { return LongString; }
-            set { LongString = value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture); }
+            get { return _value; }
+            set
+            {
+                string text = value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+                _value = string.IsNullOrEmpty(text) ? null : text;
+            }
         }
 
         public override IPropertyControl CreatePropertyControl()
