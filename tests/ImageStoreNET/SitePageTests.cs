@@ -176,11 +176,7 @@ namespace Tests.ImageStoreNET {
             page.Property.Add("File", new PropertyQuasaRoFile());
             page.Property["File"].Value = 4;
             page.Property.Add("Name", new PropertyString("x"));
-            // SavePageNoAccess, GetPageDefinitionID, IsCurrentUserInRole, Everyone and GetEPiLicenseData are
-            // the adapters' own members, outside the interfaces that the image bank calls.
-            QuasaRo.EPiServer5.PageImpl pages = (QuasaRo.EPiServer5.PageImpl)DataFactory.Instance.IPage;
-            QuasaRo.EPiServer5.SecurityImpl security = (QuasaRo.EPiServer5.SecurityImpl)DataFactory.Instance.ISecurity;
-            pages.SavePageNoAccess(page);
+            DataFactory.Instance.IPage.SavePageNoAccess(page);
             Assert.Equal(new[] { page.Property["File"].PageDefinitionID + ":4" }, Used(page.PageLink));
             EPiServer.PageBase template = new EPiServer.PageBase();
             template.CurrentPage = DataFactory.Instance.IPage.GetPageNoAccess(new EPiServer.Core.PageReference(page.PageLink.ID));
@@ -189,7 +185,7 @@ namespace Tests.ImageStoreNET {
             Assert.Equal(4, DataFactory.Instance.IPage.GetIntValue(template, "File"));
             Assert.Equal(0, DataFactory.Instance.IPage.GetIntValue(template, "Name"));
             Assert.Equal(0, DataFactory.Instance.IPage.GetIntValue(template, "Missing"));
-            Assert.Equal(page.Property["File"].PageDefinitionID, pages.GetPageDefinitionID(template, "File"));
+            Assert.Equal(page.Property["File"].PageDefinitionID, DataFactory.Instance.IPage.GetPageDefinitionID(template, "File"));
 
             // The user of the request: anonymous, then a signed-in editor.
             Assert.Equal("Anonymous", DataFactory.Instance.ISecurity.CurrentUser().Name);
@@ -199,16 +195,16 @@ namespace Tests.ImageStoreNET {
             Assert.True(DataFactory.Instance.ISecurity.IsCurrentUserAuthenticated());
             UserList groups = new UserList();
             groups.Add(new global::ImageStoreNET.EPiServer5.Data.UserImpl("Writers", false));
-            Assert.False(security.IsCurrentUserInRole(groups));
-            groups.Add(security.Everyone());
-            Assert.True(security.IsCurrentUserInRole(groups));
+            Assert.False(DataFactory.Instance.ISecurity.IsCurrentUserInRole(groups));
+            groups.Add(DataFactory.Instance.ISecurity.Everyone());
+            Assert.True(DataFactory.Instance.ISecurity.IsCurrentUserInRole(groups));
             UserList anonymous = DataFactory.Instance.ISecurity.GetAnonymousList();
             Assert.Equal(new[] { "Everyone", "Anonymous" }, new[] { anonymous[0].Name, anonymous[1].Name });
             Assert.False(anonymous[0].IsUser);
 
             // The CMS's Create+ licence stays in force: the stand-in has no key, so it is refused.
             Assert.False(DataFactory.Instance.ISecurity.HasValidEPiCreateLicense());
-            Assert.ThrowsAny<Exception>(delegate { security.GetEPiLicenseData(); });
+            Assert.ThrowsAny<Exception>(delegate { DataFactory.Instance.ISecurity.GetEPiLicenseData(); });
 
             // Texts in the user's language, else English, else the fallback.
             File.WriteAllText(Path.Combine(_database.Folder, "texts.xml"),

@@ -9,8 +9,10 @@ namespace ImageStoreNET.CMS.EPiServerInterfaces
     {
         int GetCurrentPageId(Page page);
         int GetWorkPageId(Page page);
+        void SavePageNoAccess(EPiServer.Core.PageData pd);
         EPiServer.Core.PageData GetPageNoAccess(EPiServer.Core.PageReference pr);
         int GetIntValue(Page page, string property);
+        int GetPageDefinitionID(Page page, string property);
         string GetAlbumAndName(int fileId);
     }
 }

@@ -9,8 +9,10 @@ namespace ImageStoreNET.CMS.EPiServerInterfaces
     public interface ISecurity
     {
         string UserPrefix();
+        bool IsCurrentUserInRole(UserList groupList);
         User CurrentUser();
         User SystemUser();
+        User Everyone();
         UserList GetUserRoles(string username);
         UserList GetAll();
         UserList Search(UserType type, bool builtin, string userName, string firstName, string lastName, string email, string company);
@@ -19,5 +21,6 @@ namespace ImageStoreNET.CMS.EPiServerInterfaces
         string GetImageFolderPath();
         string GetCurrentUserLanguage();
         bool HasValidEPiCreateLicense();
+        Se.AlteTec.License.LicenseData GetEPiLicenseData();
     }
 }
