@@ -206,6 +206,10 @@ namespace Tests.ImageStoreNET
             values.Add(value);
             DataFactory.Instance.UpdateImageMetadata(_b, values);
 
+            // Another page's list, which the new list must not take over.
+            int otherList = 0;
+            DataFactory.Instance.UpdateImageList(99, 1, 3, ref otherList, 4, 0, 1);
+
             PageData page = new PageData();
             page.PageName = "Gallery";
             PropertyImageList property = new PropertyImageList();
@@ -242,6 +246,7 @@ namespace Tests.ImageStoreNET
             Assert.Equal(1, cols);
             Assert.Equal(2, thumbnails);
             Assert.Equal((long)page.PageLink.ID, DataFactory.Instance.Scalar("SELECT PageId FROM ImageList WHERE Id = @id", "@id", listId));
+            Assert.Equal(99L, DataFactory.Instance.Scalar("SELECT PageId FROM ImageList WHERE Id = @id", "@id", otherList));
             DataObjectList images = new DataObjectList();
             DataFactory.Instance.GetImageListImages(listId, images);
             Assert.Equal(new[] { _b, _a }, new[] { images[0].Id, images[1].Id });
