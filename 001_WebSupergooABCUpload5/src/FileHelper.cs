@@ -177,9 +177,15 @@ namespace WebSupergoo.ABCUpload5
 			// Copies from the start of the source whatever its current position, then puts the
 			// position back for other readers.
 			inSource.Position = 0;
-			Copy(inSource, dest);
-			inSource.Position = start;
-			dest.Close();
+			try
+			{
+				Copy(inSource, dest);
+				inSource.Position = start;
+			}
+			finally
+			{
+				dest.Close();
+			}
 		}
 
 

@@ -363,8 +363,8 @@ namespace WebSupergoo.ABCUpload5
 			try
 			{
 				byte[] buff = new byte[4];
-				RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
-				rng.GetNonZeroBytes(buff);
+				using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+					rng.GetNonZeroBytes(buff);
 				return Math.Abs(buff[0] + (buff[1] << 8) + (buff[2] << 16) + (buff[3] << 24));
 			}
 			catch (Exception ex)
