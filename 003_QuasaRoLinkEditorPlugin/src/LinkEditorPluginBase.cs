@@ -242,7 +242,7 @@ namespace QuasaRoLinkEditorPlugin
                 + "				if( img.AlbumName ){\r\n"
                 + "					disp.value = img.AlbumName + '/' + img.Title + ' [' + img.ID + ']';\r\n"
                 + "				}else{\r\n"
-                + "					if( img.id > 0 ){\r\n"
+                + "					if( img.ID > 0 ){\r\n"
                 + "						disp.value = img.Title + ' [' + img.ID + ']';\r\n"
                 + "					}else{\r\n"
                 + "						disp.value = '[" + EPiTranslate( "DisplayValueEditedImage", "Edited image" ) + "]';\r\n"

@@ -50,6 +50,7 @@ namespace Tests.LinkEditor
             Assert.Contains("function " + name + "OpenQuasaRo(){", plugin.CustomScripts);
             Assert.Contains("ApplicationMode2=" + dialogMode + "'", plugin.CustomScripts);
             Assert.Contains("document.getElementById( '" + name + "DisplayValueInput' )", plugin.CustomScripts);
+            Assert.Contains("if( img.ID > 0 ){", plugin.CustomScripts);
             Assert.Equal("\r\n" + name + "InitControls();\r\n", plugin.InitializingScriptCalls);
 
             plugin = (IBeldaviaLinkEditorPlugin)Activator.CreateInstance(plugin.GetType());
