@@ -12,6 +12,7 @@ namespace Tests {
             Assert.Equal(0, albums.Add(root));
             albums.Insert(0, press);
             Assert.Same(press, albums.GetById(7));
+            Assert.Same(press, ((ExternDataList)albums).GetById(7));
             Assert.Equal(1, albums.GetById(7).ParentAlbumId);
             Assert.Equal(1, albums.GetIndex(root));
             Assert.Null(albums.GetById(99));
@@ -29,6 +30,10 @@ namespace Tests {
             Assert.Equal("logo", images.GetById(42).Filename);
             Assert.Equal("Thumbnail", images.GetById(42).ConversionFormats[0].TranslatedName);
             Assert.Equal(1, images.GetIndex(logo));
+            Assert.Same(logo, ((ExternDataList)images).GetById(42));
+            ExternDataList formats = new ExternDataList();
+            formats.Add(logo.ConversionFormats[0]);
+            Assert.Same(logo.ConversionFormats[0], formats.GetById(3));
         }
 
         [Fact]

@@ -8,7 +8,8 @@ namespace QuasaRoOfficeData
         private string _albumName;
         private int _parentAlbumId;
         /// <summary>
-        /// Hides the base id field, so a lookup through ExternDataList will not match this id.
+        /// Hides the base id field; the id constructor sets both, so a lookup through ExternDataList
+        /// matches it too.
         /// </summary>
         private int _id;
         
@@ -58,7 +59,7 @@ namespace QuasaRoOfficeData
         /// <summary>
         /// The parent id comes last, after the id and name.
         /// </summary>
-        public ExternAlbumData(int id, string albumName, int parentId)
+        public ExternAlbumData(int id, string albumName, int parentId) : base(id)
         {
             _albumName = albumName;
             _parentAlbumId = parentId;

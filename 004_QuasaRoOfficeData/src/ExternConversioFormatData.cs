@@ -6,13 +6,13 @@ namespace QuasaRoOfficeData
     public class ExternConversioFormatData : ExternDataBase
     {
         /// <summary>
-        /// Hides the base id; ExternDataList.GetById, which reads the base Id, never sees this
-        /// value.
+        /// Hides the base id; the id constructor sets both, so ExternDataList.GetById, which reads
+        /// the base Id, finds the item.
         /// </summary>
         private int _id;
         private string _translatedName;
         
-        public ExternConversioFormatData(int id, string translatedName)
+        public ExternConversioFormatData(int id, string translatedName) : base(id)
         {
             _id = id;
             _translatedName = translatedName;
@@ -23,8 +23,8 @@ namespace QuasaRoOfficeData
         }
         
         /// <summary>
-        /// new rather than override, so code holding an ExternDataBase reads the base id, which is
-        /// zero here.
+        /// new rather than override, so code holding an ExternDataBase reads the base id, which the
+        /// id constructor sets to the same value.
         /// </summary>
         public new int Id
         {

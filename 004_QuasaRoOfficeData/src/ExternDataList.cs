@@ -61,8 +61,8 @@ namespace QuasaRoOfficeData
         }
         
         /// <summary>
-        /// Reads ExternDataBase.Id, which subclasses hide with their own field; called through this
-        /// base type it sees the base id, not the one set on a subclass.
+        /// Reads ExternDataBase.Id, which subclasses hide with their own field; their id constructors
+        /// set the base id too.
         /// </summary>
         public virtual ExternDataBase GetById(int id)
         {

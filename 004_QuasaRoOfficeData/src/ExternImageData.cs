@@ -27,7 +27,8 @@ namespace QuasaRoOfficeData
         }
 
         /// <summary>
-        /// Hides the base id; only this one is seen by ExternImageDataList.GetById.
+        /// Hides the base id, which the id constructor sets to the same value; ExternImageDataList.GetById
+        /// reads this one.
         /// </summary>
         public new int Id
         {
@@ -59,7 +60,7 @@ namespace QuasaRoOfficeData
 		/// <summary>
 		/// The file name is stored as given.
 		/// </summary>
-		public ExternImageData(int id, string fileName)
+		public ExternImageData(int id, string fileName) : base(id)
 		{
             _filename = fileName;
             _id = id;
