@@ -3,6 +3,7 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using Mono.Unix;
 
 namespace Microsoft.Win32.Security
 {
@@ -25,6 +26,21 @@ namespace Microsoft.Win32.Security
 			{
 				throw new Win32Exception(Marshal.GetLastWin32Error(), "Cannot give everyone all rights on " + folderPath);
 			}
+		}
+
+		/// <summary>
+		/// Gives the account the rights to read and change the folder's content. NETWORK SERVICE, the
+		/// web site's worker account, is here the account the site runs as, the folder's owner: the
+		/// owner may read, write and search it; the others keep what they had.
+		/// </summary>
+		public static void AddModifyRightsForSidToFolder(string accountName, string folderPath)
+		{
+			if (string.Compare(accountName, "NETWORK SERVICE", true) != 0)
+			{
+				throw new NotSupportedException("Only the web site's account NETWORK SERVICE can be given rights here, not " + accountName + ".");
+			}
+			UnixDirectoryInfo folder = new UnixDirectoryInfo(folderPath);
+			folder.FileAccessPermissions |= FileAccessPermissions.UserReadWriteExecute;
 		}
 	}
 }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Installation.Configuration;
 using Installation.Controls;
 using Installation.Steps;
+using Mono.Unix;
 using Se.AlteTec;
 using Se.AlteTec.DirectoryServices.IIs;
 using Se.AlteTec.Event;
@@ -151,6 +152,8 @@ namespace Tests {
             Assert.True(Directory.Exists(Path.Combine(Site, "ImageStoreNET/Temp")));
             Assert.True(Directory.Exists(Path.Combine(Root, "ImageStoreNETFiles/Originals")));
             Assert.True(new IIsWebService("test").WebServers[0].WebFolderExists("ImageStoreNETFiles"));
+            foreach (string folder in new[] { Path.Combine(Site, "ImageStoreNET/Temp"), Path.Combine(Root, "ImageStoreNETFiles"), Path.Combine(Root, "ImageStoreNETFiles/Originals") })
+                Assert.Equal(FileAccessPermissions.UserReadWriteExecute, new UnixDirectoryInfo(folder).FileAccessPermissions & (FileAccessPermissions.UserReadWriteExecute | FileAccessPermissions.OtherWrite));
             string webConfig = File.ReadAllText(Path.Combine(Site, "web.config"));
             Assert.Contains("<compilation debug=\"false\" />", webConfig);
             Assert.Contains("<add key=\"ImageStoreNET.FilePath\" value=\"" + Site + "/../ImageStoreNETFiles\" />", webConfig);

@@ -40,7 +40,7 @@ namespace Installation.Configuration
 		public bool InstallSettings_SelectCustomDatabase;
 		/// <summary>Files to delete from the site, with {PhysicalPath} and {VirtualPath}.</summary>
 		public string[] DeleteItems;
-		/// <summary>Folders to create and open to everyone, with the same variables.</summary>
+		/// <summary>Folders to create and open to the web site's account, with the same variables.</summary>
 		public string[] Folders;
 		/// <summary>The VirtualDirectorySettings of the virtual folders to create.</summary>
 		public ArrayList VirtualDirectories = new ArrayList();

@@ -736,11 +736,12 @@ namespace Installation.Controls
 
 
 		/// <summary>
-		/// Gives everyone all rights on a folder.
+		/// Gives the web site's worker account (NETWORK SERVICE, the identity of the pooled worker
+		/// process) modify rights on a folder, which the image bank writes into.
 		/// </summary>
 		private void SetRightsForFolder( string FolderName )
 		{
-			Microsoft.Win32.Security.SecurityUtil.AddAllRightsForSidToFolder( "EveryOne", FolderName );			
+			Microsoft.Win32.Security.SecurityUtil.AddModifyRightsForSidToFolder( "NETWORK SERVICE", FolderName );			
 		}
 
 		# endregion
