@@ -664,7 +664,15 @@ private System.Windows.Forms.Label ProgressLabel;
 		private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
 
 			this.Cursor = Cursors.Arrow;
-			MessageBox.Show("Installation finished!", "Installation finished!", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+			if (e.Error != null) {
+				MessageBox.Show("Installation failed: " + e.Error.Message, "Installation failed!", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+			}
+			else if (BGWorker.CancellationPending) {
+				MessageBox.Show("Installation aborted!", "Installation aborted!", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+			}
+			else {
+				MessageBox.Show("Installation finished!", "Installation finished!", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+			}
 			BGWorker.Dispose();
 
 		}

@@ -172,6 +172,34 @@ namespace Tests {
         }
 
         [Fact]
+        public void FinishReportsTheRunStoppedByTheRefusedLicenseAsAborted() {
+            global::Installation.Installation form = OpenAtSummary(WriteLicenseFile());
+            List<string> captions = new List<string>();
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += delegate {
+                foreach (Form open in Application.OpenForms) {
+                    if (open.Modal) {
+                        captions.Add(open.Text);
+                        open.DialogResult = DialogResult.OK;
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            WithFilesBesideProgram(delegate {
+                Next(form);
+                for (int i = 0; i < 1000 && Find<Button>(form, "NextButton").Text != "Close"; i++) {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+            });
+            timer.Dispose();
+            Close(form);
+            Assert.Equal(new[] { "Merging license file", "Installation aborted!" }, captions);
+        }
+
+        [Fact]
         public void CancelAsksBeforeQuittingAndACancelledWorkerRunsNoFurtherPhase() {
             global::Installation.Installation form = OpenAtSummary("");
             List<string> lines = null;
