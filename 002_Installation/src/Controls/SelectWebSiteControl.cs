@@ -365,6 +365,7 @@ namespace Installation.Controls
 			}
 			catch
 			{
+				EPiServerVirtualComboBox.DataSource = null ;
 				EPiServerVirtualComboBox.Text = "" ;
 			}
 		}
@@ -533,8 +534,11 @@ namespace Installation.Controls
 								}
 							}
 						}
-						bwMessage.MessageType = Se.AlteTec.Event.MessageTypes.Successfully ;
-						worker.SendMessage( bwMessage );
+						if ( bwMessage.Success )
+						{
+							bwMessage.MessageType = Se.AlteTec.Event.MessageTypes.Successfully ;
+							worker.SendMessage( bwMessage );
+						}
 					}
 					if ( worker.CancellationPending ) return ;
 
@@ -596,6 +600,7 @@ namespace Installation.Controls
 						{
 							bwMessage.MessageType = Se.AlteTec.Event.MessageTypes.Error ;
 							bwMessage.Message = "Error(3): " + ex.Message  + "\n\n" + ex.StackTrace ;
+							bwMessage.Success = false ;
 							worker.SendMessage( bwMessage ) ;
 						}
 						
