@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Installation.Configuration;
 using Installation.Controls;
 using Installation.Steps;
+using Mono.Unix;
 using Se.AlteTec;
 using Se.AlteTec.DirectoryServices.IIs;
 using Se.AlteTec.Event;
@@ -151,6 +152,8 @@ namespace Tests {
             Assert.True(Directory.Exists(Path.Combine(Site, "ImageStoreNET/Temp")));
             Assert.True(Directory.Exists(Path.Combine(Root, "ImageStoreNETFiles/Originals")));
             Assert.True(new IIsWebService("test").WebServers[0].WebFolderExists("ImageStoreNETFiles"));
+            foreach (string folder in new[] { Path.Combine(Site, "ImageStoreNET/Temp"), Path.Combine(Root, "ImageStoreNETFiles"), Path.Combine(Root, "ImageStoreNETFiles/Originals") })
+                Assert.Equal(FileAccessPermissions.UserReadWriteExecute, new UnixDirectoryInfo(folder).FileAccessPermissions & (FileAccessPermissions.UserReadWriteExecute | FileAccessPermissions.OtherWrite));
             string webConfig = File.ReadAllText(Path.Combine(Site, "web.config"));
             Assert.Contains("<compilation debug=\"false\" />", webConfig);
             Assert.Contains("<add key=\"ImageStoreNET.FilePath\" value=\"" + Site + "/../ImageStoreNETFiles\" />", webConfig);
@@ -166,6 +169,34 @@ namespace Tests {
             Assert.Equal("Merging license file: Began", lines[8]);
             Assert.StartsWith("Merging license file: Warning Error(6): The signature of the license for ImageStoreNET is not valid.", lines[9]);
             Assert.False(File.Exists(Path.Combine(Site, "beldaviaLicense.config")));
+        }
+
+        [Fact]
+        public void FinishReportsTheRunStoppedByTheRefusedLicenseAsAborted() {
+            global::Installation.Installation form = OpenAtSummary(WriteLicenseFile());
+            List<string> captions = new List<string>();
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += delegate {
+                foreach (Form open in Application.OpenForms) {
+                    if (open.Modal) {
+                        captions.Add(open.Text);
+                        open.DialogResult = DialogResult.OK;
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            WithFilesBesideProgram(delegate {
+                Next(form);
+                for (int i = 0; i < 1000 && Find<Button>(form, "NextButton").Text != "Close"; i++) {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+            });
+            timer.Dispose();
+            Close(form);
+            Assert.Equal(new[] { "Merging license file", "Installation aborted!" }, captions);
         }
 
         [Fact]
