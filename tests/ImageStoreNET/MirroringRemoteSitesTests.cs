@@ -1,7 +1,10 @@
 using System;
+using System.Configuration;
+using System.Configuration.Internal;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web;
@@ -85,6 +88,65 @@ namespace Tests.ImageStoreNET
             }
 
             Assert.Equal("No remote sites specified", new Report().Run());
+        }
+
+        [Fact]
+        public void TheReportShowsEachSitesReplyOrErrorAsText()
+        {
+            int port = FreePort();
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<configuration><configSections><section name=\"imageStoreNET.remoteSites\" type=\"ImageStoreNET.Classes.Data.RemoteSitesConfigurationSection, ImageStoreNET\" /></configSections>"
+                + "<imageStoreNET.remoteSites><add url=\"http://127.0.0.1:" + port + "\" /><add url=\"http://127.0.0.1:" + port + "/\" /></imageStoreNET.remoteSites></configuration>");
+            MethodInfo change = typeof(ConfigurationManager).GetMethod("ChangeConfigurationSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            object before = change.Invoke(null, new object[] { new Settings(file) });
+            try
+            {
+                using (HttpListener listener = new HttpListener())
+                {
+                    listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                    listener.Start();
+                    Task answer = Task.Run(delegate
+                    {
+                        Answer(listener.GetContext(), 200, "<TestResponse xmlns=\"http://schemas.episerver.com/WebServices/v4/\"><TestResult>Signed in as &lt;b&gt;remote&lt;/b&gt;</TestResult></TestResponse>");
+                        Answer(listener.GetContext(), 500, "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>No user &lt;i&gt;remote&lt;/i&gt;</faultstring></soap:Fault>");
+                    });
+                    string report = new Report().Run();
+                    answer.Wait();
+                    Assert.Contains(">Signed in as &lt;b&gt;remote&lt;/b&gt;</span>", report);
+                    Assert.Contains(">No user &lt;i&gt;remote&lt;/i&gt;</span>", report);
+                }
+            }
+            finally
+            {
+                change.Invoke(null, new object[] { before });
+                File.Delete(file);
+            }
+        }
+
+        private static void Answer(HttpListenerContext context, int status, string body)
+        {
+            byte[] reply = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" + body + "</soap:Body></soap:Envelope>");
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "text/xml; charset=utf-8";
+            context.Response.OutputStream.Write(reply, 0, reply.Length);
+            context.Response.Close();
+        }
+
+        /// <summary>The configuration in the given file, in place of the test run's.</summary>
+        private class Settings : IInternalConfigSystem
+        {
+            private readonly Configuration _configuration;
+
+            public Settings(string file)
+            {
+                ExeConfigurationFileMap map = new ExeConfigurationFileMap();
+                map.ExeConfigFilename = file;
+                _configuration = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            }
+
+            public object GetSection(string configKey) { return _configuration.GetSection(configKey); }
+            public void RefreshConfig(string sectionName) { }
+            public bool SupportsUserConfig { get { return false; } }
         }
 
         /// <summary>The page with its label, loaded as a request would (the tests' configuration names no remote sites).</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using ImageStoreNET.Classes.Data;
 using System.Web.Services;
 using System.Web.UI.WebControls;
@@ -32,18 +33,19 @@ namespace ImageStoreNET.Admin
                     // Marked trusted so the test uses the configured credentials.
                     site.IsTrusted = true;
 
-                    // Url, reply and exception text go into the label without HTML encoding.
+                    // The url goes into the label as configured; the remote site's reply and the
+                    // exception text are HTML encoded.
                     OutuptLabel.Text += remoteSite.Url + ": ";
 
                     // A failure on one site is shown inline and does not stop the remaining sites.
                     try
                     {
                         TestClient authInfo = new TestClient(site, "/ImageStoreNET/WS/AuthenticationService/AuthenticationService.asmx");
-                        OutuptLabel.Text += "<span style=\"color:green;\">" + authInfo.Test() + "</span><br />";
+                        OutuptLabel.Text += "<span style=\"color:green;\">" + HttpUtility.HtmlEncode(authInfo.Test()) + "</span><br />";
                     }
                     catch (Exception ie)
                     {
-                        OutuptLabel.Text += "<span style=\"color:red;\">" + ie.Message + "</span><br />";
+                        OutuptLabel.Text += "<span style=\"color:red;\">" + HttpUtility.HtmlEncode(ie.Message) + "</span><br />";
                     }
                     OutuptLabel.Text += "";
                 }
