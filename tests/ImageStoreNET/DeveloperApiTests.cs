@@ -153,6 +153,11 @@ namespace Tests.ImageStoreNET
             list.ItemTemplate = Template("<{0}>");
             list.DataBind();
             Assert.Equal("<Brand>", Render(list));
+            // With no file id, data source or file source around it, the list is empty.
+            list = new IVCategoryList();
+            list.ItemTemplate = Template("<{0}>");
+            list.DataBind();
+            Assert.Equal("", Render(list));
 
             Assert.Null(IVDataFactory.GetFile(999));
             Assert.Null(new PageImpl().GetAlbumAndName(999));

@@ -104,9 +104,10 @@ namespace ImageStoreNET.Developer.WebControls
 					else
 					{
 						// If there is no IFileSource between this control and the page,
-						// LoadFileSource returns null.
+						// LoadFileSource returns null and the list stays empty.
 						IFileSource fileSource = LoadFileSource();
-						this._categoryCollection = fileSource.CurrentFile.Categories;
+						if (fileSource != null)
+							this._categoryCollection = fileSource.CurrentFile.Categories;
 					}
 				}
 				return this._categoryCollection;
