@@ -40,15 +40,24 @@ namespace Tests.ImageStoreNET {
             return counts.ConvertAll(delegate(int c) { return c + n; });
         }
 
+        /// <summary>Forgets the modules that other tests started and left running, as a new application domain would.</summary>
+        static void NewDomain() {
+            typeof(PluginStartup).GetField("_instanceCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        }
+
         [Fact]
         public void TheFirstModuleWiresThePageHandlersOnceAndItsDisposeUnwiresThem() {
-            new PluginStartup().Dispose();
+            NewDomain();
             List<int> before = ModuleHandlers();
             PluginStartup first = new PluginStartup();
             first.Init(null);
-            new PluginStartup().Init(null);
+            PluginStartup second = new PluginStartup();
+            second.Init(null);
             Assert.Equal(Plus(before, 1), ModuleHandlers());
 
+            // The second module, which wired nothing, may be disposed first.
+            second.Dispose();
+            Assert.Equal(Plus(before, 1), ModuleHandlers());
             first.Dispose();
             Assert.Equal(before, ModuleHandlers());
             first.Dispose();
@@ -67,6 +76,7 @@ namespace Tests.ImageStoreNET {
         /// <summary>Stops the module that this class started, and starts a new one, as a restarted site does.</summary>
         static void Restart() {
             _started.Dispose();
+            NewDomain();
             _started = new PluginStartup();
             _started.Init(null);
         }

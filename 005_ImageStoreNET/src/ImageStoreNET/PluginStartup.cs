@@ -108,7 +108,8 @@ namespace ImageStoreNET
 		{
 			lock (_instanceCountLocker)
 			{
-				if (_instanceCount == 0)
+				// An instance that returned early in Init set no handlers and holds no count.
+				if (_instanceCount == 0 || QuasaRo_OnSavedPageHandler == null)
 				{
 					return;
 				}
@@ -118,6 +119,8 @@ namespace ImageStoreNET
 				}
 			}
 
+			UrlRewriteModule.HttpRewriteInit -= new EventHandler<UrlRewriteEventArgs>(UrlRewriteModule_RewriteInit);
+			HtmlRewriteToExternal.HtmlRewriteInit -= new EventHandler<HtmlRewriteEventArgs>(HtmlRewriteToExternal_HtmlRewriteInit);
 			DataFactory.Instance.CreatedPage -= QuasaRo_OnSavedPageHandler;
 			DataFactory.Instance.SavedPage -= QuasaRo_OnSavedPageHandler;
 			DataFactory.Instance.DeletedPage -= QuasaRo_OnDeletedPageHandler;
