@@ -91,9 +91,9 @@ namespace ImageStoreNET {
                     if( i != 0 && i % imgPerRow == 0 ) {
                         HtmlTableRow tr1 = new HtmlTableRow();
                         HtmlTableCell td1 = new HtmlTableCell();
-                        // Option 1 gives each image a picture cell and a metadata cell, so the
-                        // spacer row spans twice the width.
-                        if( optionValue == 1 )
+                        // Options 1 and 2 give each image a picture cell and a metadata cell, so
+                        // the spacer row spans twice the width.
+                        if( optionValue == 1 || optionValue == 2 )
                             td1.ColSpan = imgPerRow * 2;
                         else
                             td1.ColSpan = imgPerRow;

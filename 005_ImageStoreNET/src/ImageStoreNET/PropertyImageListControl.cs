@@ -93,9 +93,8 @@ namespace ImageStoreNET
             catch (Exception ) { }
             
 
-            // Any failure while storing is swallowed, so saving the page goes ahead even if the
-            // image list is not updated.
-            try
+            // A failure while storing is passed on, so the page is not saved as if its image list
+            // had been stored.
             {
                 int id = ((EPiServer.Core.PropertyNumber)this.PropertyData).Number;
 
@@ -153,7 +152,6 @@ namespace ImageStoreNET
                     Classes.Data.DataFactory.Instance.SetSelectedImages(id, images);
                 }
             }
-            catch (Exception ) { }
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using ImageStoreNET.Developer.Core;
 using System.ComponentModel;
 using EPiServer;
 using EPiServer.Core;
+using Se.AlteTec;
 
 namespace ImageStoreNET.Developer.WebControls
 {
@@ -38,12 +39,12 @@ namespace ImageStoreNET.Developer.WebControls
             get
             {
                 // A non-empty request parameter overrides the value set in markup or code, so a
-                // query string can change the tree per request. int.Parse throws on a non-numeric
-                // value, so a bad parameter fails the page rather than falling back to ViewState.
+                // query string can change the tree per request. A non-numeric value falls back to
+                // ViewState.
                 if (String.IsNullOrEmpty(HttpContext.Current.Request[NR_OF_LEVELS]))
                     return (int)ViewState[NR_OF_LEVELS];
                 else
-                    return int.Parse(HttpContext.Current.Request[NR_OF_LEVELS]);
+                    return StringUtil.ToInt(HttpContext.Current.Request[NR_OF_LEVELS], (int)ViewState[NR_OF_LEVELS]);
             }
             set { ViewState[NR_OF_LEVELS] = value; }
         }
@@ -65,11 +66,11 @@ namespace ImageStoreNET.Developer.WebControls
             get
             {
                 // The request parameter takes precedence over ViewState, which lets a link mark
-                // which album is open; a non-numeric value throws from int.Parse.
+                // which album is open; a non-numeric value falls back to ViewState.
                 if (String.IsNullOrEmpty(HttpContext.Current.Request[OPEN_ALBUM]))
                     return (int)ViewState[OPEN_ALBUM];
                 else
-                    return int.Parse(HttpContext.Current.Request[OPEN_ALBUM]);
+                    return StringUtil.ToInt(HttpContext.Current.Request[OPEN_ALBUM], (int)ViewState[OPEN_ALBUM]);
             }
             set { ViewState[OPEN_ALBUM] = value; }
         }
@@ -82,12 +83,13 @@ namespace ImageStoreNET.Developer.WebControls
         {
             get
             {
-                // The request parameter wins over ViewState; ParseRootAlbum may still replace this
-                // value from the page property when AlbumProperty is set.
+                // The request parameter wins over ViewState, unless it is not a number;
+                // ParseRootAlbum may still replace this value from the page property when
+                // AlbumProperty is set.
                 if (String.IsNullOrEmpty(HttpContext.Current.Request[ALBUM_ID]))
                     return (int)ViewState[ALBUM_ID];
                 else
-                    return int.Parse(HttpContext.Current.Request[ALBUM_ID]);
+                    return StringUtil.ToInt(HttpContext.Current.Request[ALBUM_ID], (int)ViewState[ALBUM_ID]);
             }
             set { ViewState[ALBUM_ID] = value; }
         }
