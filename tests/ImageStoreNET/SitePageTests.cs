@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Data.Common;
 using System.Globalization;
 using System.IO;
 using System.Security.Principal;
 using System.Threading;
 using System.Web;
+using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -168,6 +170,71 @@ namespace Tests.ImageStoreNET {
 
             string plain = "<p><img src=\"" + Bank + "id_3/QuasaRoHandler.aspx\" width=\"0\"></p>";
             Assert.Equal(plain, SaveTwice(plain, false));
+        }
+
+        /// <summary>
+        /// The site's users and roles as example/web.config keeps them (Mono's SQLite membership and role
+        /// providers, on a store in the test's folder with the tables example/Global.asax makes), with anna in
+        /// Editors, in place of the machine's providers; Dispose puts those back.
+        /// </summary>
+        class SiteUsers : IDisposable {
+            static readonly System.Reflection.BindingFlags Static = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+            readonly MembershipProvider _users = Membership.Provider;
+
+            public SiteUsers(string folder) {
+                AppDomain.CurrentDomain.SetData("DataDirectory", folder);
+                using (DbConnection connection = DbProviderFactories.GetFactory("Mono.Data.Sqlite").CreateConnection()) {
+                    connection.ConnectionString = "Data Source=" + Path.Combine(folder, "aspnetdb.sqlite");
+                    connection.Open();
+                    DbCommand command = connection.CreateCommand();
+                    command.CommandText =
+                        "CREATE TABLE Users (pId character(36) PRIMARY KEY, Username varchar(255) NOT NULL, ApplicationName varchar(255) NOT NULL," +
+                        " Email varchar(128), Comment varchar(128), Password varchar(255) NOT NULL, PasswordQuestion varchar(255), PasswordAnswer varchar(255)," +
+                        " IsApproved boolean, LastActivityDate datetime, LastLoginDate datetime, LastPasswordChangedDate datetime, CreationDate datetime," +
+                        " IsOnLine boolean, IsLockedOut boolean, LastLockedOutDate datetime, FailedPasswordAttemptCount integer, FailedPasswordAttemptWindowStart datetime," +
+                        " FailedPasswordAnswerAttemptCount integer, FailedPasswordAnswerAttemptWindowStart datetime, UNIQUE (Username, ApplicationName));" +
+                        "CREATE TABLE Roles (Rolename varchar(255) NOT NULL, ApplicationName varchar(255) NOT NULL, PRIMARY KEY (Rolename, ApplicationName));" +
+                        "CREATE TABLE UsersInRoles (Username varchar(255) NOT NULL, Rolename varchar(255) NOT NULL, ApplicationName varchar(255) NOT NULL," +
+                        " PRIMARY KEY (Username, Rolename, ApplicationName));";
+                    command.ExecuteNonQuery();
+                }
+                NameValueCollection settings = new NameValueCollection();
+                settings["connectionStringName"] = "LocalSqliteServer";
+                settings["applicationName"] = "/";
+                MembershipProvider users = (MembershipProvider)Activator.CreateInstance(typeof(Membership).Assembly.GetType("System.Web.Security.SqliteMembershipProvider"), true);
+                users.Initialize("SiteUsers", new NameValueCollection(settings));
+                typeof(Membership).GetField("provider", Static).SetValue(null, users);
+                Roles.Enabled = true;
+                RoleProvider roles = (RoleProvider)Activator.CreateInstance(typeof(Roles).Assembly.GetType("System.Web.Security.SqliteRoleProvider"), true);
+                roles.Initialize(((System.Web.Configuration.RoleManagerSection)typeof(Roles).GetField("config", Static).GetValue(null)).DefaultProvider, settings);
+                RoleProviderCollection providers = new RoleProviderCollection();
+                providers.Add(roles);
+                typeof(Roles).GetField("providersCollection", Static).SetValue(null, providers);
+                Roles.CreateRole("Editors");
+                Roles.AddUserToRole("anna", "Editors");
+            }
+
+            public void Dispose() {
+                typeof(Membership).GetField("provider", Static).SetValue(null, _users);
+                typeof(Roles).GetField("providersCollection", Static).SetValue(null, null);
+                Roles.Enabled = false;
+            }
+        }
+
+        [Fact]
+        public void TheSecurityAdapterTellsRolesFromUsersAndFindsARoleByItsPrefixedName() {
+            NameValueCollection settings = new NameValueCollection();
+            settings["ImageStoreNET.UserPrefix"] = "ext_";
+            DataFactory.Configure(settings);
+            using (new SiteUsers(_database.Folder)) {
+                UserList roles = DataFactory.Instance.ISecurity.GetUserRoles("ext_anna");
+                Assert.Equal(new[] { "ext_Editors", "ext_Everyone" }, new[] { roles[0].Name, roles[1].Name });
+                Assert.False(roles[0].IsUser);
+                User editors = DataFactory.Instance.ISecurity.GetUser("ext_Editors");
+                Assert.Equal("ext_Editors", editors == null ? null : editors.Name);
+                Assert.False(editors.IsUser);
+                Assert.Null(DataFactory.Instance.ISecurity.GetUser("ext_Writers"));
+            }
         }
 
         [Fact]

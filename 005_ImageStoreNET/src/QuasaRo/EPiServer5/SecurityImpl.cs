@@ -126,10 +126,9 @@ namespace QuasaRo.EPiServer5
                 principal = PrincipalInfo.CreatePrincipal(name.Replace(UserPrefix(), ""));
 
             user = GetUser(principal);
-            // Checks the name with its prefix still on, while the principal was built from the
-            // stripped name.
-            if (user == null && Roles.RoleExists(name))
-                user = new UserImpl(name, false);
+            // The role is looked up by the stripped name, as the principal was built.
+            if (user == null && Roles.RoleExists(principal.Identity.Name))
+                user = new UserImpl(principal.Identity.Name, false);
 
             return user;
         }
@@ -158,7 +157,7 @@ namespace QuasaRo.EPiServer5
             string[] roles = Roles.GetRolesForUser(strName);
             foreach (string role in roles)
             {
-                foundUserRoles.Add(new UserImpl(role));
+                foundUserRoles.Add(new UserImpl(role, false));
             }
 
             // The Everyone role is added only when Roles did not already return it, so it appears
