@@ -167,5 +167,36 @@ namespace Tests.ImageStoreNET
                 _database.Configure();
             }
         }
+
+        [Fact]
+        public void ImportTakesAnImageAnewWhenItsContentChangedUnderTheSameStoredName()
+        {
+            MemoryStream package = Export();
+            using (ImageBankDatabase other = new ImageBankDatabase())
+            {
+                // The photo as an earlier import brought it, before it changed at the source.
+                int old = AddFile("photo.jpg", "old photo", 1, new DateTime(2009, 4, 1));
+                PageData page = Pages.Instance.GetPage(new DataImporter(package).Import(new PageReference(1))[0]);
+                int photo = int.Parse(((string)page["Files"]).Split(',')[1]);
+                Assert.NotEqual(old, photo);
+                DataObject file;
+                DataFactory.Instance.GetDataObject(photo, out file);
+                Assert.Equal("photo bytes!", File.ReadAllText(Path.Combine(DataFactory.Instance.ImageFolder.FullName, file.Filename)));
+                _database.Configure();
+            }
+        }
+
+        [Fact]
+        public void ExportPassesOverAFileStoredImageInAConversionFormat()
+        {
+            PageData page = new PageData();
+            page.Property.Add("MainBody", new PropertyXhtmlString());
+            page.Property["MainBody"].Value = "<p><img src=\"/ImageStoreNET/Images/id_" + _photo + "/QuasaRoHandler.aspx\" />"
+                + "<img src=\"/ImageStoreNET/Images/filename_e.png/st_2/cf_1/QuasaRoHandler.aspx\" /></p>";
+            MemoryStream stream = new MemoryStream();
+            new DataExporter().Export(stream, new[] { Pages.Instance.Save(page, SaveAction.Publish) });
+            using (Package package = Package.Open(new MemoryStream(stream.ToArray()), FileMode.Open, FileAccess.Read))
+                Assert.Equal("photo bytes!", Read(package, "/Global/Mirroring/s_photo.jpg"));
+        }
     }
 }

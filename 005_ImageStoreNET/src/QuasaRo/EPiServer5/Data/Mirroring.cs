@@ -631,9 +631,9 @@ namespace QuasaRo.EPiServer5.Data {
 					DataObject existingDob;
 					DataFactory.Instance.GetDataObject(existingId, out existingDob);
 
-					// Either the same file name or the same size is enough to treat the image as
-					// unchanged; only its categories and metadata are merged in.
-					if(existingDob.Filename == filename || existingDob.PhysicalFileSize == fileSize) {
+					// The same file name and the same size together mark the image as unchanged;
+					// only its categories and metadata are merged in.
+					if(existingDob.Filename == filename && existingDob.PhysicalFileSize == fileSize) {
 						// Did not change. Can assume that it is identical, and return the id.
 
 						// Maybe the metadata and the categories has changed though

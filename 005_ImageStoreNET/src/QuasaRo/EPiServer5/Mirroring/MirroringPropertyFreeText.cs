@@ -305,10 +305,12 @@ namespace QuasaRo.EPiServer5.Mirroring {
                         if( attr != null ) {
                             UrlBuilder ub = UrlBuilder.ParseUrl( attr.Value );
                             // Zero or less means no conversion format, so the original file is
-                            // exported.
+                            // exported. A reference with no stored image (a file-stored one has id
+                            // -1) is passed over, as GetDataObject does.
                             if( ub.ConversionFormatId > 0 ) {
                                 DataObject dataObject;
                                 DataFactory.Instance.GetDataObject( ub.Id, out dataObject );
+                                if( dataObject == null ) continue;
                                 foreach( ConversionFormat format in dataObject.Album.ConversionFormats ) {
                                     if( format.ConversionFormatId == ub.ConversionFormatId ) {
                                         return format;
