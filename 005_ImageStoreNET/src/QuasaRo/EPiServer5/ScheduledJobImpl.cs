@@ -35,8 +35,10 @@ namespace QuasaRo.EPiServer5
         /// </summary>
         public DateTime NextExecution(Guid ID)
         {
-            // No null check, unlike GetJobId, so an unknown id fails here.
+            // An unknown id, such as the Guid.Empty of GetJobId, matches no job.
             ScheduledJob sj = ScheduledJob.Load(ID);
+            if (null == sj)
+                throw new ArgumentException("No scheduled job has the id " + ID, "ID");
             return sj.NextExecution;
         }
 

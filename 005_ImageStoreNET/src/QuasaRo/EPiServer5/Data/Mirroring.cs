@@ -56,7 +56,7 @@ namespace QuasaRo.EPiServer5.Data {
 					// walked segment by segment from the root, creating each missing subdirectory
 					// under the one found before it.
 					if(_ivMirroringDirectory == null) {
-						string[] dirs = ivMirroringVirtualPath.Split('/');
+						string[] dirs = fixedPath.Split('/');
 						bool rootDir = true;
 						string virtualPath = "";
 
@@ -134,6 +134,7 @@ namespace QuasaRo.EPiServer5.Data {
 
 						TextReader textReader = new StreamReader(zipPartImportXml.GetStream(FileMode.Open));
 						MirroringXmlObject mxo = (MirroringXmlObject)mirroringXmlObject.Deserialize(textReader);
+						textReader.Close();
 
 						ZipPackagePart zipPartImportImage = (ZipPackagePart)package.GetPart(new Uri(filename, UriKind.Relative));
 
@@ -141,6 +142,7 @@ namespace QuasaRo.EPiServer5.Data {
 						// conversion format is resolved afterwards so its local id can be attached
 						// to the property.
 						string id = ImportAndGetId(filename, mxo, mp.GetImportImageStorageTypes(e.PropertySource), zipPartImportImage);
+						package.Close();
 						e.PropertySource = mp.SetNewId(e.PropertySource, id);
 						int conversionFormatID = ImportConversionFormat(mxo.ConversionFormat);
 

@@ -42,9 +42,9 @@ namespace QuasaRo.EPiServer5.Mirroring
                     //try to cast it to an int
                     int imgid = -1;
 
-                    // If parsing fails, TryParse leaves 0, not -1, so a non-numeric part is looked
-                    // up as id 0. The method always returns after the first part without "exp:".
-                    int.TryParse(DataObjectIdArray[i], out imgid);
+                    // A part that is not a number gives -1 and null. The method always returns
+                    // after the first part without "exp:".
+                    if (!int.TryParse(DataObjectIdArray[i], out imgid)) imgid = -1;
                     if (imgid != -1)
                     {
                         //if cast went well, get the data object from id
@@ -88,9 +88,9 @@ namespace QuasaRo.EPiServer5.Mirroring
                     //try to cast it to an int
                     int imgid = -1;
 
-                    // As in GetDataObject, a part that fails to parse becomes 0; only the first
-                    // part without "exp:" is used.
-                    int.TryParse(DataObjectIdArray[i], out imgid);
+                    // As in GetDataObject, a part that fails to parse gives -1 and null; only the
+                    // first part without "exp:" is used.
+                    if (!int.TryParse(DataObjectIdArray[i], out imgid)) imgid = -1;
                     if (imgid != -1)
                     {
 
