@@ -95,6 +95,7 @@ namespace ImageStoreNET
 
             // A failure while storing is passed on, so the page is not saved as if its image list
             // had been stored.
+            try
             {
                 int id = ((EPiServer.Core.PropertyNumber)this.PropertyData).Number;
 
@@ -152,6 +153,7 @@ namespace ImageStoreNET
                     Classes.Data.DataFactory.Instance.SetSelectedImages(id, images);
                 }
             }
+            catch (Exception ) { throw; }
         }
 
         /// <summary>
