@@ -265,6 +265,13 @@ namespace Tests.ImageStoreNET
             Assert.Contains("Our &lt;logo&gt;", html);
             // One row per image, since the list has one column.
             Assert.Equal(3, html.Split(new[] { "<img" }, StringSplitOptions.None).Length);
+
+            // No number of columns puts the images in one row.
+            DataFactory.Instance.UpdateImageList(page.PageLink.ID, 0, 0, ref listId, 0, 0, 2);
+            viewPage = new EPiServer.PageBase();
+            viewPage.CurrentPage = page;
+            viewPage.Controls.Add(view = new ImageListProperty { PropertyName = "Images" });
+            Assert.Equal(3, Process(viewPage).Split(new[] { "<img" }, StringSplitOptions.None).Length);
         }
 
         [Fact]

@@ -87,8 +87,8 @@ namespace ImageStoreNET {
                         imgUrl = UrlFactory.GetSmallThumbnailUrl( list[i].Id );
                     }
 
-                    // New row?
-                    if( i != 0 && i % imgPerRow == 0 ) {
+                    // New row? A list with no number of columns keeps all images in one row.
+                    if( i != 0 && imgPerRow > 0 && i % imgPerRow == 0 ) {
                         HtmlTableRow tr1 = new HtmlTableRow();
                         HtmlTableCell td1 = new HtmlTableCell();
                         // Options 1 and 2 give each image a picture cell and a metadata cell, so
