@@ -288,10 +288,9 @@ namespace ImageStoreNET
                                                                 "<Script type=\"text/javascript\" src='" + EPiBasePath +
                                                                 "ImageStoreNet/Scripts/editpanel.js'></Script>");
                 }
-                // Unlike the include above, this uses RootDir() directly, without the trailing '/'
-                // that EPiBasePath guarantees.
+                // Like the include above, this uses EPiBasePath, which ends in '/'.
                 string codeToInvoke =
-                    "<script src='" + DataFactory.Instance.IConfig.RootDir() +
+                    "<script src='" + EPiBasePath +
                     "ImageStoreNet/Scripts/DialogManager.js' type='text/javascript'></script>";
 
                 // The argument order here must match the client-side QuasaRoNet_ImageType
