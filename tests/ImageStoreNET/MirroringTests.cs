@@ -187,16 +187,25 @@ namespace Tests.ImageStoreNET
         }
 
         [Fact]
-        public void ExportPassesOverAFileStoredImageInAConversionFormat()
+        public void AFileStoredImageAndAnImageNoLongerStoredArePassedOverOnTheWayOutAndIn()
         {
             PageData page = new PageData();
             page.Property.Add("MainBody", new PropertyXhtmlString());
-            page.Property["MainBody"].Value = "<p><img src=\"/ImageStoreNET/Images/id_" + _photo + "/QuasaRoHandler.aspx\" />"
-                + "<img src=\"/ImageStoreNET/Images/filename_e.png/st_2/cf_1/QuasaRoHandler.aspx\" /></p>";
+            page.Property["MainBody"].Value = "<p><img src=\"/ImageStoreNET/Images/filename_e.png/st_2/cf_1/QuasaRoHandler.aspx\" />"
+                + "<img src=\"/ImageStoreNET/Images/id_" + _photo + "/QuasaRoHandler.aspx\" />"
+                + "<img src=\"/ImageStoreNET/Images/id_999/QuasaRoHandler.aspx\" /></p>";
             MemoryStream stream = new MemoryStream();
             new DataExporter().Export(stream, new[] { Pages.Instance.Save(page, SaveAction.Publish) });
-            using (Package package = Package.Open(new MemoryStream(stream.ToArray()), FileMode.Open, FileAccess.Read))
-                Assert.Equal("photo bytes!", Read(package, "/Global/Mirroring/s_photo.jpg"));
+            using (ImageBankDatabase other = new ImageBankDatabase())
+            {
+                AddFile("first.gif", "x", 1, DateTime.Now);
+                page = Pages.Instance.GetPage(new DataImporter(new MemoryStream(stream.ToArray())).Import(new PageReference(1))[0]);
+                // The file-stored image is left as it was, the photo has its new id, and the image
+                // that was not there any more has none.
+                Assert.Equal("<p><img src=\"/ImageStoreNET/Images/filename_e.png/st_2/cf_1/QuasaRoHandler.aspx\" />"
+                    + "<img src=\"/ImageStoreNET/Images/id_2/QuasaRoHandler.aspx\" /><img src=\"/ImageStoreNET/Images/QuasaRoHandler.aspx\" /></p>", page["MainBody"]);
+                _database.Configure();
+            }
         }
     }
 }

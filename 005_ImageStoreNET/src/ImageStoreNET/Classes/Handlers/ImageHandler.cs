@@ -18,7 +18,8 @@ namespace ImageStoreNET.Classes.Handlers
 
         /// <summary>
         /// The file a URL names: a file name in the edited, external or original folder by its storage,
-        /// else the stored file of its id. ArgumentException when there is none.
+        /// else the stored file of its id; File is null when there is none. ArgumentException for a URL
+        /// that is not the image bank's.
         /// </summary>
         public static ImageHandler ParseUrlAndGetImage(string url)
         {
@@ -38,9 +39,8 @@ namespace ImageStoreNET.Classes.Handlers
                 factory.GetDataObject(builder.Id, out dataObject);
                 if (dataObject != null) path = Path.Combine(factory.ImageFolder.FullName, dataObject.Filename);
             }
-            if (path == null || !System.IO.File.Exists(path)) throw new ArgumentException("No file for the image-bank URL " + url);
             ImageHandler image = new ImageHandler();
-            image._file = new FileInfo(path);
+            if (path != null && System.IO.File.Exists(path)) image._file = new FileInfo(path);
             return image;
         }
 
@@ -54,6 +54,10 @@ namespace ImageStoreNET.Classes.Handlers
                 image = ParseUrlAndGetImage(context.Request.Path);
             }
             catch (ArgumentException)
+            {
+                image = new ImageHandler();
+            }
+            if (image.File == null)
             {
                 context.Response.StatusCode = 404;
                 return;

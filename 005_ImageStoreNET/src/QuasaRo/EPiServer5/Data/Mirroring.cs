@@ -115,9 +115,10 @@ namespace QuasaRo.EPiServer5.Data {
 					while (mp != null && e.PropertySource.Value != null && !mp.IsImported(e.PropertySource)) {
 						string filename = mp.GetVirtualFilename(e.PropertySource);
 
-						// A property with no file in the package still gets SetNewId with null, so
+						// A property with no file in the package (no name, or only the mirroring
+						// path that the export marks it with) still gets SetNewId with null, so
 						// it no longer points at an id from the source site.
-						if(filename == null) {
+						if(filename == null || filename.EndsWith("/")) {
 							e.PropertySource = mp.SetNewId(e.PropertySource, null);
 							break;
 						}

@@ -233,6 +233,11 @@ namespace QuasaRo.EPiServer5.Mirroring {
                         else if( el.Attributes["src"] != null && el.Attributes["src"].Value != null )
                             attr = el.Attributes["src"];
 
+                        // A reference with no database id (-1), such as a file-stored image, is
+                        // not exported, so it is passed over, as in GetExportingFile.
+                        if( attr != null && UrlBuilder.ParseUrl( attr.Value ).Id == -1 )
+                            continue;
+
                         if( attr != null ) {
                             // Adds "?exp=" plus the mirroring virtual path with a trailing slash,
                             // e.g. "/mirror/" + "a.jpg" gives "...?exp=/mirror/a.jpg".
