@@ -664,15 +664,18 @@ private System.Windows.Forms.Label ProgressLabel;
 		private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
 
 			this.Cursor = Cursors.Arrow;
+			string caption = "Installation finished!", text = caption;
+			MessageBoxIcon icon = MessageBoxIcon.Information;
 			if (e.Error != null) {
-				MessageBox.Show("Installation failed: " + e.Error.Message, "Installation failed!", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+				caption = "Installation failed!";
+				text = "Installation failed: " + e.Error.Message;
+				icon = MessageBoxIcon.Error;
 			}
 			else if (BGWorker.CancellationPending) {
-				MessageBox.Show("Installation aborted!", "Installation aborted!", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+				caption = text = "Installation aborted!";
+				icon = MessageBoxIcon.Warning;
 			}
-			else {
-				MessageBox.Show("Installation finished!", "Installation finished!", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
-			}
+			MessageBox.Show(text, caption, MessageBoxButtons.OK, icon, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 			BGWorker.Dispose();
 
 		}
