@@ -17,7 +17,7 @@ namespace Se.AlteTec.Event
 		Done,
 		Warning,
 		Error,
-		AGOUT,
+		ContinueOrAbort,
 		QuestionAsked,
 		Start = Began,
 		Success = Began,
