@@ -26,8 +26,7 @@ namespace QuasaRoLinkEditorPlugin
             {
                // Inserts the chosen image and closes the dialog, with the show image button
                // hidden.
-               ImageStoreNET.Classes.Data.ApplicationModes2 am = ImageStoreNET.Classes.Data.ApplicationModes2.insertImageAndExit | ImageStoreNET.Classes.Data.ApplicationModes2.hideShowImageButton;
-               _dialogApplicationMode = (int)am;
+               _dialogApplicationMode = (int)( ImageStoreNET.Classes.Data.ApplicationModes2.insertImageAndExit | ImageStoreNET.Classes.Data.ApplicationModes2.hideShowImageButton );
             }
             return _dialogApplicationMode;
          }

@@ -300,9 +300,8 @@ namespace QuasaRoLinkEditorPlugin
                // The URL is attribute-encoded because it comes from the edited link. The image id
                // falls back to 0 before any URL has parsed, which the script then reads as "no
                // image".
-               string ret = "\r\n<input type='hidden' id='" + ValueInputID + "' value=\"" + HttpUtility.HtmlAttributeEncode( url ) + "\">\r\n"
+               return "\r\n<input type='hidden' id='" + ValueInputID + "' value=\"" + HttpUtility.HtmlAttributeEncode( url ) + "\">\r\n"
                           + "<input type='hidden' id='" + ImageIDHiddenInputID + "' value='" + (ub != null ? ub.Id : 0) + "'>\r\n";
-               return ret;
             }
       }
 

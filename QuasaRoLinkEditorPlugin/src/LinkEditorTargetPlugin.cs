@@ -23,8 +23,7 @@ namespace QuasaRoLinkEditorPlugin
             if( _dialogApplicationMode == int.MinValue )
             {
                // Inserts the chosen image and closes the dialog, with the show link button hidden.
-               ImageStoreNET.Classes.Data.ApplicationModes2 am = ImageStoreNET.Classes.Data.ApplicationModes2.insertImageAndExit | ImageStoreNET.Classes.Data.ApplicationModes2.hideShowLinkButton;
-               _dialogApplicationMode = (int)am;
+               _dialogApplicationMode = (int)( ImageStoreNET.Classes.Data.ApplicationModes2.insertImageAndExit | ImageStoreNET.Classes.Data.ApplicationModes2.hideShowLinkButton );
             }
             return _dialogApplicationMode;
          }
