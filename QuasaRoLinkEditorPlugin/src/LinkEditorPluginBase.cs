@@ -327,12 +327,12 @@ namespace QuasaRoLinkEditorPlugin
          return ub != null;
          }
 
-      protected string EPiTranslate(string that, string fallBack)
+      protected string EPiTranslate(string key, string fallBack)
          {
          // Every text key lives under one language-file path. For example, "ShortDescription" is
          // looked up as "/ImageStoreEPi/BeldaviaLinkEditorPlugin/ShortDescription", with fallBack
          // used when no translation exists.
-         return DataFactory.Instance.IConfig.Translate( "/ImageStoreEPi/BeldaviaLinkEditorPlugin/" + that, fallBack );
+         return DataFactory.Instance.IConfig.Translate( "/ImageStoreEPi/BeldaviaLinkEditorPlugin/" + key, fallBack );
          }
       }
    }
