@@ -300,9 +300,8 @@ namespace QuasaRoLinkEditorPlugin
                // The URL is attribute-encoded because it comes from the edited link. The image id
                // falls back to 0 before any URL has parsed, which the script then reads as "no
                // image".
-               string ret = "\r\n<input type='hidden' id='" + ValueInputID + "' value=\"" + HttpUtility.HtmlAttributeEncode( url ) + "\">\r\n"
+               return "\r\n<input type='hidden' id='" + ValueInputID + "' value=\"" + HttpUtility.HtmlAttributeEncode( url ) + "\">\r\n"
                           + "<input type='hidden' id='" + ImageIDHiddenInputID + "' value='" + (ub != null ? ub.Id : 0) + "'>\r\n";
-               return ret;
             }
       }
 
@@ -328,12 +327,12 @@ namespace QuasaRoLinkEditorPlugin
          return ub != null;
          }
 
-      protected string EPiTranslate(string that, string fallBack)
+      protected string EPiTranslate(string key, string fallBack)
          {
          // Every text key lives under one language-file path. For example, "ShortDescription" is
          // looked up as "/ImageStoreEPi/BeldaviaLinkEditorPlugin/ShortDescription", with fallBack
          // used when no translation exists.
-         return DataFactory.Instance.IConfig.Translate( "/ImageStoreEPi/BeldaviaLinkEditorPlugin/" + that, fallBack );
+         return DataFactory.Instance.IConfig.Translate( "/ImageStoreEPi/BeldaviaLinkEditorPlugin/" + key, fallBack );
          }
       }
    }
