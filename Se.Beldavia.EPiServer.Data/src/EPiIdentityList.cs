@@ -109,9 +109,9 @@ namespace Se.Beldavia.EPiServer.Data {
         /// <returns>An index.</returns>
         public int GetIndex(EPiIdentity ePiIdentity) {
             for (int i = 0; i < Count; i++) {
-                // The object casts force reference identity, so an equal but distinct instance
+                // This compares references, so an equal but distinct instance
                 // gives -1.
-                if ((object)this[i] == (object)ePiIdentity)
+                if (this[i] == ePiIdentity)
                     return i;
             }
             // None matches

@@ -46,9 +46,9 @@ namespace Se.Beldavia.EPiServer.Data {
         /// <returns>An index.</returns>
         public int GetIndex(EPiSid ePiSid) {
             for (int i = 0; i < Count; i++) {
-                // The object casts force reference identity, so an equal but distinct SID gives
+                // This compares references, so an equal but distinct SID gives
                 // -1.
-                if ((object)this[i] == (object)ePiSid)
+                if (this[i] == ePiSid)
                     return i;
             }
             // None matches
