@@ -184,25 +184,25 @@ namespace ImageStoreNET
         {
             // The stored value has the form "url~imageId~altText". A missing image id defaults to
             // 0, and an empty url leaves all three parts unset.
-            string[] butt = this.ToString().Split(new char[] {'~'});
+            string[] valueParts = this.ToString().Split(new char[] {'~'});
             string url = null, altText = null;
             int imageId = 0;
 
-            if (butt[0].Length > 0)
+            if (valueParts[0].Length > 0)
             {
-                url = butt[0];
-                if (butt.Length > 1)
+                url = valueParts[0];
+                if (valueParts.Length > 1)
                 {
-                    imageId = StringUtil.ToInt(butt[1], 0);
+                    imageId = StringUtil.ToInt(valueParts[1], 0);
                 }
-                if (butt.Length > 2)
+                if (valueParts.Length > 2)
                 {
-                    altText = butt[2];
+                    altText = valueParts[2];
                 }
             }
             if (base.RenderType == RenderType.Edit)
             {
-                Page pp = Parent.Page;
+                Page parentPage = Parent.Page;
 
                 hi_propertyData = new TextBox();
                 hi_propertyData.Style.Add("display", "none");
@@ -279,7 +279,7 @@ namespace ImageStoreNET
 
 
                 // Render client script
-                JScriptUtil.RegisterClientScriptIncludeBlock(typeof (Functions), pp);
+                JScriptUtil.RegisterClientScriptIncludeBlock(typeof (Functions), parentPage);
                 // editpanel.js is registered once per page under CID, so several image properties
                 // on one page share it. The constructor call below is added for each control.
                 if (!Page.ClientScript.IsClientScriptBlockRegistered(CID))
@@ -389,12 +389,12 @@ namespace ImageStoreNET
                         img.Attributes.Add("style", AttributeSourceControl.Attributes["style"]);
                     }
 
-                    String ttt = img.Tag.Trim();
+                    String imageTag = img.Tag.Trim();
                     // Inserts " /" before the final '>' to make the tag self-closing, for example
                     // "<img src='a'>" becomes "<img src='a' />".
-                    ttt = ttt.Insert(ttt.Length - 1, " /");
+                    imageTag = imageTag.Insert(imageTag.Length - 1, " /");
 
-                    Controls.Add(new LiteralControl(ttt));
+                    Controls.Add(new LiteralControl(imageTag));
                 }
             }
         }
