@@ -42,7 +42,7 @@ namespace ImageStoreNET {
                 DataFactory.Instance.GetPublishedWorkPageId( pageId, ref workPageId );
             }
 
-            int cols, imgPerRow, valueInt;
+            int rows, imgPerRow, pageDefinitionId;
             byte optionValue;
 
             int imageListID;
@@ -50,7 +50,7 @@ namespace ImageStoreNET {
             // to show.
             PropertyNumber sourcepn = currentPageEPi.Property[PropertyName] as PropertyNumber;
             if( sourcepn != null && sourcepn.Value != null ) {
-                valueInt = sourcepn.PageDefinitionID;
+                pageDefinitionId = sourcepn.PageDefinitionID;
                 imageListID = ( int ) sourcepn.Value;
             } else {
                 imageListID = 0;
@@ -61,10 +61,10 @@ namespace ImageStoreNET {
 
             // Get the options of this image list; the editor's number of columns is the number of
             // images per row.
-            bool listIsEditable = DataFactory.Instance.GetImageList( imageListID, out imgPerRow, out cols, out optionValue );
+            bool listIsStored = DataFactory.Instance.GetImageList( imageListID, out imgPerRow, out rows, out optionValue );
 
             // Get the images for this image list
-            if( listIsEditable ) {
+            if( listIsStored ) {
                 DataFactory.Instance.GetImageListImages( imageListID, list, true );
 
                 // Get the global meta data selections for this page
@@ -89,17 +89,17 @@ namespace ImageStoreNET {
 
                     // New row? A list with no number of columns keeps all images in one row.
                     if( i != 0 && imgPerRow > 0 && i % imgPerRow == 0 ) {
-                        HtmlTableRow tr1 = new HtmlTableRow();
-                        HtmlTableCell td1 = new HtmlTableCell();
+                        HtmlTableRow spacerRow = new HtmlTableRow();
+                        HtmlTableCell spacerCell = new HtmlTableCell();
                         // Options 1 and 2 give each image a picture cell and a metadata cell, so
                         // the spacer row spans twice the width.
                         if( optionValue == 1 || optionValue == 2 )
-                            td1.ColSpan = imgPerRow * 2;
+                            spacerCell.ColSpan = imgPerRow * 2;
                         else
-                            td1.ColSpan = imgPerRow;
-                        td1.InnerHtml = "&nbsp;";
-                        tr1.Controls.Add( td1 );
-                        tbl.Controls.Add( tr1 );
+                            spacerCell.ColSpan = imgPerRow;
+                        spacerCell.InnerHtml = "&nbsp;";
+                        spacerRow.Controls.Add( spacerCell );
+                        tbl.Controls.Add( spacerRow );
 
                         tr = new HtmlTableRow();
                         tbl.Controls.Add( tr );
@@ -109,11 +109,11 @@ namespace ImageStoreNET {
 
                     // Any option other than 1 or 2 renders metadata only, with no thumbnail cell.
                     if( optionValue == 1 || optionValue == 2 ) {
-                        HtmlTableCell td = new HtmlTableCell();
-                        td.VAlign = "top";
-                        td.Align = "center";
-                        td.InnerHtml = "<a href='" + link + "' target='_blank'><img src='" + imgUrl + "' border='0'></a>";
-                        tr.Controls.Add( td );
+                        HtmlTableCell imageCell = new HtmlTableCell();
+                        imageCell.VAlign = "top";
+                        imageCell.Align = "center";
+                        imageCell.InnerHtml = "<a href='" + link + "' target='_blank'><img src='" + imgUrl + "' border='0'></a>";
+                        tr.Controls.Add( imageCell );
                     }
 
                     // Add meta data options
@@ -159,16 +159,16 @@ namespace ImageStoreNET {
                     subTbl.Controls.Add( subtr );
 
                     // Add the sub table to the columnTable          
-                    HtmlTableCell td2 = new HtmlTableCell();
-                    td2.VAlign = "top";
-                    td2.Controls.Add( subTbl );
-                    tr.Controls.Add( td2 );
+                    HtmlTableCell metaDataCell = new HtmlTableCell();
+                    metaDataCell.VAlign = "top";
+                    metaDataCell.Controls.Add( subTbl );
+                    tr.Controls.Add( metaDataCell );
 
                     // Add sapace between the images
-                    HtmlTableCell td3 = new HtmlTableCell();
-                    td3.InnerHtml = "&nbsp;";
-                    td3.Width = "15";
-                    tr.Controls.Add( td3 );
+                    HtmlTableCell spaceCell = new HtmlTableCell();
+                    spaceCell.InnerHtml = "&nbsp;";
+                    spaceCell.Width = "15";
+                    tr.Controls.Add( spaceCell );
                 }
 
                 this.Controls.Add( tbl );
