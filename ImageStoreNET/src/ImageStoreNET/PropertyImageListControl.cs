@@ -342,9 +342,9 @@ namespace ImageStoreNET
             this.tb_nrOfCols.CssClass = "EPEdit-inputNumber";
             Controls.Add(tb_nrOfCols);
             
-            EPiServer.Web.WebControls.ParseValidator nailValidator = new EPiServer.Web.WebControls.ParseValidator();
-            nailValidator.ControlToValidate = this.tb_nrOfCols.ID;
-            Controls.Add(nailValidator);
+            EPiServer.Web.WebControls.ParseValidator nrOfColsValidator = new EPiServer.Web.WebControls.ParseValidator();
+            nrOfColsValidator.ControlToValidate = this.tb_nrOfCols.ID;
+            Controls.Add(nrOfColsValidator);
 
             Controls.Add(new LiteralControl("</td></tr>"));
 
