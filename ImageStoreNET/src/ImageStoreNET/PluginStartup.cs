@@ -755,10 +755,10 @@ namespace ImageStoreNET
 				{
 					try
 					{
-						Type eventInst = EPiServerEnterpriseAssembly.GetType("EPiServer.Enterprise.Mirroring.MirroringDataExporter");
+						Type exporterType = EPiServerEnterpriseAssembly.GetType("EPiServer.Enterprise.Mirroring.MirroringDataExporter");
 						EPiServer.Enterprise.Mirroring.DestinationFactory factory = new EPiServer.Enterprise.Mirroring.DestinationFactory();
 						Type[] tTypes = new Type[] { factory.GetType() };
-						ConstructorInfo ci = eventInst.GetConstructor(tTypes);
+						ConstructorInfo ci = exporterType.GetConstructor(tTypes);
 						object[] oArg = new object[] { factory };
 						_mirroringDataExporterObj = ci.Invoke(oArg);
 					}
@@ -780,8 +780,8 @@ namespace ImageStoreNET
 			{
 				if (_mirroingDataImporterObj == null)
 				{
-					Type eventInst = EPiServerEnterpriseAssembly.GetType("EPiServer.Enterprise.Mirroring.MirroringDataImporter");
-					_mirroingDataImporterObj = Activator.CreateInstance(eventInst);
+					Type importerType = EPiServerEnterpriseAssembly.GetType("EPiServer.Enterprise.Mirroring.MirroringDataImporter");
+					_mirroingDataImporterObj = Activator.CreateInstance(importerType);
 				}
 				return _mirroingDataImporterObj;
 			}
