@@ -194,23 +194,23 @@ namespace ImageStoreNET.Developer.WebControls
                 // The control must sit on an EPiServer.PageBase, otherwise this cast throws.
                 PageData current = ((EPiServer.PageBase)this.Page).CurrentPage;
 
-                object pd = null;
+                object propertyValue = null;
 
                 // A missing or unreadable page property is ignored, and AlbumId keeps its earlier
                 // value.
                 try
                 {
-                    pd = current[AlbumProperty];
+                    propertyValue = current[AlbumProperty];
                 }
                 catch (Exception) { }
 
-                if (AlbumProperty != null && pd != null)
+                if (AlbumProperty != null && propertyValue != null)
                 {
                     // A property value that is not a boxed int is ignored, so AlbumId stays
                     // unchanged.
                     try
                     {
-                        AlbumId = (int)pd;
+                        AlbumId = (int)propertyValue;
                     }
                     catch { }
                 }
