@@ -24,7 +24,7 @@ namespace ImageStoreNET.Developer.Filters {
         /// Initializes a new instance of the <see cref="IVAlbumFilterEventArgs"/> class.
         /// </summary>
         public IVAlbumFilterEventArgs() :
-            this( ( IVAlbumDataCollection ) null ) { 
+            this( null ) { 
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="IVAlbumFilterEventArgs"/> class.

@@ -23,7 +23,7 @@ namespace ImageStoreNET.Developer.Filters {
         /// Initializes a new instance of the <see cref="IVFileFilterEventArgs"/> class.
         /// </summary>
         public IVFileFilterEventArgs() :
-            this( ( IVFileDataCollection ) null ) { 
+            this( null ) { 
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="IVFileFilterEventArgs"/> class.
