@@ -127,14 +127,14 @@ namespace QuasaRo.EPiServer5.Data {
 						// the name the exporter writes.
 						string importingXmlFilename = filename + ".xml";
 
-						XmlSerializer mirroringXmlObject = new XmlSerializer(typeof(MirroringXmlObject));
+						XmlSerializer serializer = new XmlSerializer(typeof(MirroringXmlObject));
 						// The package is opened again from the importer stream for every image.
 						ZipPackage package = (ZipPackage)Package.Open(dataImporter.Stream);
 
 						ZipPackagePart zipPartImportXml = (ZipPackagePart)package.GetPart(new Uri(importingXmlFilename, UriKind.Relative));
 
 						TextReader textReader = new StreamReader(zipPartImportXml.GetStream(FileMode.Open));
-						MirroringXmlObject mxo = (MirroringXmlObject)mirroringXmlObject.Deserialize(textReader);
+						MirroringXmlObject mxo = (MirroringXmlObject)serializer.Deserialize(textReader);
 						textReader.Close();
 
 						ZipPackagePart zipPartImportImage = (ZipPackagePart)package.GetPart(new Uri(filename, UriKind.Relative));
@@ -374,8 +374,8 @@ namespace QuasaRo.EPiServer5.Data {
 			mxo.MetaDateCollection = dob.MetaData;
 			mxo.ConversionFormat = conversionFormat;
 
-			XmlSerializer x = new XmlSerializer(typeof(MirroringXmlObject));
-			x.Serialize(sw, mxo);
+			XmlSerializer serializer = new XmlSerializer(typeof(MirroringXmlObject));
+			serializer.Serialize(sw, mxo);
 			sw.Flush();
 			sw.Close();
 		}
@@ -758,13 +758,13 @@ namespace QuasaRo.EPiServer5.Data {
 				}
 				if (!exist) {
 					if (differentType) {
-						bool b = false; int n = 0;
+						bool done = false; int n = 0;
 						// A name conflict is resolved with "_imported", then "_imported1",
 						// "_imported2" and so on, reusing the first variant whose definition
 						// matches and otherwise creating a new field under the first free name.
 						md.Name = md.Name + "_imported"; string name = md.Name;
-						while(!b) {
-							b = true;
+						while(!done) {
+							done = true;
 							foreach (MetaData metadata in DataFactory.Instance.MetaData) {
 								if (metadata.Name == md.Name) {
 									if (metadata.MetaDataType.MetaDataTypeId == md.MetaDataType.MetaDataTypeId && metadata.Description == md.Description && metadata.MustBeEntered == md.MustBeEntered && metadata.UseAsAltText == md.UseAsAltText) {
@@ -777,7 +777,7 @@ namespace QuasaRo.EPiServer5.Data {
 										linked = true;
 										break;
 									}
-									b = false; n++; md.Name = name + n;
+									done = false; n++; md.Name = name + n;
 									break;
 								}
 							}
