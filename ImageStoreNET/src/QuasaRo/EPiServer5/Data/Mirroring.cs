@@ -419,8 +419,7 @@ namespace QuasaRo.EPiServer5.Data {
 	
 		private static bool ContainsScope(ImageScopes scope1, ImageScopes scope2) {
 			// True only when every flag of scope1 is set in scope2.
-			bool b = (scope1 & scope2) == scope1;
-			return b;
+			return (scope1 & scope2) == scope1;
 		}
 
 		private static bool IsImageGif(ImageStoreNET.Classes.Data.DataObject image) {		
@@ -501,8 +500,7 @@ namespace QuasaRo.EPiServer5.Data {
 			}
 
 			if (HostingEnvironment.VirtualPathProvider.FileExists(virtualPath)) {
-				VirtualFile virtualFile = HostingEnvironment.VirtualPathProvider.GetFile(virtualPath);
-				return virtualFile;
+				return HostingEnvironment.VirtualPathProvider.GetFile(virtualPath);
 			}
 
 			long time = DateTime.Now.Ticks;
@@ -588,15 +586,12 @@ namespace QuasaRo.EPiServer5.Data {
 				throw new Exception("Unable to get ZipPackagePart for exporting QuasaRo properties");
 			}
 
-			object o = packageField.GetValue(de);
-			ZipPackage package = o as ZipPackage;
+			ZipPackage package = packageField.GetValue(de) as ZipPackage;
 
 			// Parts are stored uncompressed. An image shown by several properties is written to the
 			// part that its first export made.
 			Uri partUri = new Uri(virtualFilename, UriKind.Relative);
-			ZipPackagePart zipPart = (ZipPackagePart)(package.PartExists(partUri) ? package.GetPart(partUri) : package.CreatePart(partUri, contentType, CompressionOption.NotCompressed));
-
-			return zipPart;
+			return (ZipPackagePart)(package.PartExists(partUri) ? package.GetPart(partUri) : package.CreatePart(partUri, contentType, CompressionOption.NotCompressed));
 		}
 
 		/// <summary>

@@ -74,9 +74,7 @@ namespace QuasaRo.EPiServer5.Mirroring {
                         if( attr != null ) {
                             UrlBuilder ub = UrlBuilder.ParseUrl( attr.Value );
                             if( ub.Id != -1 ) {
-                                FileInfo result = null;
-                                result = ImageHandler.ParseUrlAndGetImage( ub.ToString() ).File;
-                                return result;
+                                return ImageHandler.ParseUrlAndGetImage( ub.ToString() ).File;
                             }
                         }
                     }
@@ -182,7 +180,7 @@ namespace QuasaRo.EPiServer5.Mirroring {
 
             for( int i = 0; i < col.Count; i++ ) {
                 // Image import
-                if( col[i] is HtmlElement && ( ( HtmlElement ) col[i] ).ToString().Contains( "QuasaRoHandler.aspx?exp=" ) ) {
+                if( col[i] is HtmlElement && col[i].ToString().Contains( "QuasaRoHandler.aspx?exp=" ) ) {
                     // One pending reference is enough to report the property as not yet imported.
                     return false;
                 }
