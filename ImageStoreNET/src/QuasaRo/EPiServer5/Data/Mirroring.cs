@@ -127,14 +127,14 @@ namespace QuasaRo.EPiServer5.Data {
 						// the name the exporter writes.
 						string importingXmlFilename = filename + ".xml";
 
-						XmlSerializer mirroringXmlObject = new XmlSerializer(typeof(MirroringXmlObject));
+						XmlSerializer serializer = new XmlSerializer(typeof(MirroringXmlObject));
 						// The package is opened again from the importer stream for every image.
 						ZipPackage package = (ZipPackage)Package.Open(dataImporter.Stream);
 
 						ZipPackagePart zipPartImportXml = (ZipPackagePart)package.GetPart(new Uri(importingXmlFilename, UriKind.Relative));
 
 						TextReader textReader = new StreamReader(zipPartImportXml.GetStream(FileMode.Open));
-						MirroringXmlObject mxo = (MirroringXmlObject)mirroringXmlObject.Deserialize(textReader);
+						MirroringXmlObject mxo = (MirroringXmlObject)serializer.Deserialize(textReader);
 						textReader.Close();
 
 						ZipPackagePart zipPartImportImage = (ZipPackagePart)package.GetPart(new Uri(filename, UriKind.Relative));
@@ -374,8 +374,8 @@ namespace QuasaRo.EPiServer5.Data {
 			mxo.MetaDateCollection = dob.MetaData;
 			mxo.ConversionFormat = conversionFormat;
 
-			XmlSerializer x = new XmlSerializer(typeof(MirroringXmlObject));
-			x.Serialize(sw, mxo);
+			XmlSerializer serializer = new XmlSerializer(typeof(MirroringXmlObject));
+			serializer.Serialize(sw, mxo);
 			sw.Flush();
 			sw.Close();
 		}
@@ -419,8 +419,7 @@ namespace QuasaRo.EPiServer5.Data {
 	
 		private static bool ContainsScope(ImageScopes scope1, ImageScopes scope2) {
 			// True only when every flag of scope1 is set in scope2.
-			bool b = (scope1 & scope2) == scope1;
-			return b;
+			return (scope1 & scope2) == scope1;
 		}
 
 		private static bool IsImageGif(ImageStoreNET.Classes.Data.DataObject image) {		
@@ -501,8 +500,7 @@ namespace QuasaRo.EPiServer5.Data {
 			}
 
 			if (HostingEnvironment.VirtualPathProvider.FileExists(virtualPath)) {
-				VirtualFile virtualFile = HostingEnvironment.VirtualPathProvider.GetFile(virtualPath);
-				return virtualFile;
+				return HostingEnvironment.VirtualPathProvider.GetFile(virtualPath);
 			}
 
 			long time = DateTime.Now.Ticks;
@@ -588,15 +586,12 @@ namespace QuasaRo.EPiServer5.Data {
 				throw new Exception("Unable to get ZipPackagePart for exporting QuasaRo properties");
 			}
 
-			object o = packageField.GetValue(de);
-			ZipPackage package = o as ZipPackage;
+			ZipPackage package = packageField.GetValue(de) as ZipPackage;
 
 			// Parts are stored uncompressed. An image shown by several properties is written to the
 			// part that its first export made.
 			Uri partUri = new Uri(virtualFilename, UriKind.Relative);
-			ZipPackagePart zipPart = (ZipPackagePart)(package.PartExists(partUri) ? package.GetPart(partUri) : package.CreatePart(partUri, contentType, CompressionOption.NotCompressed));
-
-			return zipPart;
+			return (ZipPackagePart)(package.PartExists(partUri) ? package.GetPart(partUri) : package.CreatePart(partUri, contentType, CompressionOption.NotCompressed));
 		}
 
 		/// <summary>
@@ -758,13 +753,13 @@ namespace QuasaRo.EPiServer5.Data {
 				}
 				if (!exist) {
 					if (differentType) {
-						bool b = false; int n = 0;
+						bool done = false; int n = 0;
 						// A name conflict is resolved with "_imported", then "_imported1",
 						// "_imported2" and so on, reusing the first variant whose definition
 						// matches and otherwise creating a new field under the first free name.
 						md.Name = md.Name + "_imported"; string name = md.Name;
-						while(!b) {
-							b = true;
+						while(!done) {
+							done = true;
 							foreach (MetaData metadata in DataFactory.Instance.MetaData) {
 								if (metadata.Name == md.Name) {
 									if (metadata.MetaDataType.MetaDataTypeId == md.MetaDataType.MetaDataTypeId && metadata.Description == md.Description && metadata.MustBeEntered == md.MustBeEntered && metadata.UseAsAltText == md.UseAsAltText) {
@@ -777,7 +772,7 @@ namespace QuasaRo.EPiServer5.Data {
 										linked = true;
 										break;
 									}
-									b = false; n++; md.Name = name + n;
+									done = false; n++; md.Name = name + n;
 									break;
 								}
 							}
