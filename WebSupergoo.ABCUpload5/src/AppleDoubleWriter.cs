@@ -99,11 +99,11 @@ namespace WebSupergoo.ABCUpload5 {
       }
 
       public void SetFinderInfo(uint inType, uint inCreator, byte inAttr1, byte inAttr2) {
-        byte[] bytes=MacCodec.x8(inType);
+        byte[] bytes=MacCodec.CodeToBytes(inType);
         for (int xx=0; xx<4; xx++) {
           this.data[16+xx] = bytes[xx];
         }
-        bytes = MacCodec.x8(inCreator);
+        bytes = MacCodec.CodeToBytes(inCreator);
         for (int xx=0; xx<4; xx++) {
           this.data[20+xx] = bytes[xx];
         }

@@ -45,7 +45,7 @@ namespace WebSupergoo.ABCUpload5
 				{
 					// Last resort: the raw four-character type code becomes the extension, so the
 					// result is never blank when the table has no match.
-					e = MacCodec.x9(inType);
+					e = MacCodec.CodeToString(inType);
 				}
 			}
 			return e;
@@ -57,7 +57,7 @@ namespace WebSupergoo.ABCUpload5
 		/// </summary>
 		public static string GetExtension(string inType, string inCreator)
 		{
-			return GetExtension(MacCodec.x10(inType), MacCodec.x10(inCreator));
+			return GetExtension(MacCodec.StringToCode(inType), MacCodec.StringToCode(inCreator));
 		}
 
 
@@ -79,7 +79,7 @@ namespace WebSupergoo.ABCUpload5
 		static MacFileTypes()
 		{
 			entries = BuildTable(new ArrayList());			
-			wildcard = MacCodec.x10("----");
+			wildcard = MacCodec.StringToCode("----");
 
 		}
 
@@ -94,8 +94,8 @@ namespace WebSupergoo.ABCUpload5
 		private static void AddEntry(ArrayList inList, string inType, string inCreator, string inXt, string inDesc)
 		{
 			MacTypeEntry e = new MacTypeEntry();
-			e.TypeCode = MacCodec.x10(inType);
-			e.CreatorCode = MacCodec.x10(inCreator);
+			e.TypeCode = MacCodec.StringToCode(inType);
+			e.CreatorCode = MacCodec.StringToCode(inCreator);
 			e.Extension = inXt;
 			e.Description = inDesc;
 			inList.Add(e);
@@ -207,8 +207,8 @@ namespace WebSupergoo.ABCUpload5
 		{
 			// Registry values store codes as "TYPE=xxxx" and "CREATOR=xxxx" strings with trailing
 			// spaces trimmed, so codes such as "ZIP " are compared as "ZIP".
-			string e = "TYPE=" + MacCodec.x9(inType).Trim();
-			string a = "CREATOR=" + MacCodec.x9(inCreator).Trim();
+			string e = "TYPE=" + MacCodec.CodeToString(inType).Trim();
+			string a = "CREATOR=" + MacCodec.CodeToString(inCreator).Trim();
 			
 			string b = null;
 			string d = "";

@@ -198,13 +198,13 @@ namespace WebSupergoo.ABCUpload5 {
             }
             break;
           case ParseState.FindBoundary:
-            nextlen=stream.x0(this.boundary);
+            nextlen=stream.Find(this.boundary);
             this.state=nextlen<0 ? ParseState.Idle : ParseState.SkipLineBreak;
             break;
           case ParseState.SkipLineBreak:
             pos=stream.Position;
-            nextlen=stream.x0(MultipartFormat.lineBreak);
-            // x0 returns a position below the start when the break is not found yet; parsing then
+            nextlen=stream.Find(MultipartFormat.lineBreak);
+            // Find returns a position below the start when the break is not found yet; parsing then
             // waits for more data.
             if (nextlen >= pos) {
               this.state=ParseState.ReadHeaders;
@@ -215,7 +215,7 @@ namespace WebSupergoo.ABCUpload5 {
             break;
           case ParseState.ReadHeaders:
             pos=stream.Position;
-            nextlen=stream.x0(MultipartFormat.lineBreak);
+            nextlen=stream.Find(MultipartFormat.lineBreak);
             // An empty line ends the headers and the body begins.
             if (nextlen == pos) {
               this.state=ParseState.ReadBody;
@@ -233,7 +233,7 @@ namespace WebSupergoo.ABCUpload5 {
             break;
           case ParseState.ReadBody:
             pos=stream.Position;
-            nextlen=stream.x0(this.boundary);
+            nextlen=stream.Find(this.boundary);
             if (nextlen >= pos) {
               stream.Position = pos;
               // The CRLF before the boundary belongs to the delimiter, not to the part body.
@@ -526,13 +526,13 @@ namespace WebSupergoo.ABCUpload5 {
 
         // Finds the name, then the next "=", then the next quote; only the last search is checked
         // for failure.
-        start=inStream.x0(val);
-        start=inStream.x0(Encoding.ASCII.GetBytes("="));
-        start=inStream.x0(Encoding.ASCII.GetBytes("\""));
+        start=inStream.Find(val);
+        start=inStream.Find(Encoding.ASCII.GetBytes("="));
+        start=inStream.Find(Encoding.ASCII.GetBytes("\""));
         if (start < 0) {
           return null;
         }
-        end=inStream.x0(Encoding.ASCII.GetBytes("\";"));
+        end=inStream.Find(Encoding.ASCII.GetBytes("\";"));
         if (end < 0) {
           // With no closing quote-semicolon the value runs to the end of the header line.
           end=inStream.Length-1;
@@ -559,11 +559,11 @@ namespace WebSupergoo.ABCUpload5 {
         long len=0;
         long adj=0;
         bool crlf=false;
-        pos = stream.x0(MultipartFormat.doubleDash);
+        pos = stream.Find(MultipartFormat.doubleDash);
         if (pos < 0) {
           return boundary;
         }
-        len = stream.x0(MultipartFormat.lineBreak);
+        len = stream.Find(MultipartFormat.lineBreak);
         if (len < 0) {
           return boundary;
         }
@@ -571,7 +571,7 @@ namespace WebSupergoo.ABCUpload5 {
         // two dashes are prepended.
         if (pos >= MultipartFormat.boundaryKey.Length) {
           stream.Position = pos-MultipartFormat.boundaryKey.Length;
-          if (stream.x1(MultipartFormat.boundaryKey)) {
+          if (stream.Matches(MultipartFormat.boundaryKey)) {
             crlf = true;
           }
         }
@@ -607,7 +607,7 @@ namespace WebSupergoo.ABCUpload5 {
 
         // Check that the boundary occurs in the data.
         stream.Position = 0;
-        pos=stream.x0(boundary);
+        pos=stream.Find(boundary);
         // If the boundary with dashes is not in the data, it is retried without its first two
         // bytes; an empty result stops parsing.
         if (pos < 0 && boundary.Length > 2) {
@@ -615,7 +615,7 @@ namespace WebSupergoo.ABCUpload5 {
           Array.Copy(boundary, 2, buf, 0, boundary.Length-2);
           boundary = buf;
           stream.Position = 0;
-          pos=stream.x0(boundary);
+          pos=stream.Find(boundary);
           if (pos < 0) {
             boundary = new byte[0];
           }

@@ -146,11 +146,11 @@ namespace WebSupergoo.ABCUpload5 {
         this.Size = 8;
         this.Offset = inOffset;
         inStream.Position = this.Offset;
-        this.ResourceType = inStream.x3();
+        this.ResourceType = inStream.ReadUInt32();
         inStream.Position = this.Offset+4;
-        this.Flags = inStream.x5();
+        this.Flags = inStream.ReadUInt16();
         inStream.Position = this.Offset+6;
-        this.Index = inStream.x5();
+        this.Index = inStream.ReadUInt16();
       }
     }
 
@@ -163,7 +163,7 @@ namespace WebSupergoo.ABCUpload5 {
         this.Size = 4;
         this.Offset = inOffset;
         inStream.Position = this.Offset;
-        this.Count = inStream.x2();
+        this.Count = inStream.ReadInt32();
       }
     }
 
@@ -179,13 +179,13 @@ namespace WebSupergoo.ABCUpload5 {
         this.Size = 16;
         this.Offset = inOffset;
         inStream.Position = this.Offset;
-        this.DataOffset = inStream.x2();
+        this.DataOffset = inStream.ReadInt32();
         inStream.Position = this.Offset+4;
-        this.DataLength = inStream.x2();
+        this.DataLength = inStream.ReadInt32();
         inStream.Position = this.Offset+8;
-        this.MetaOffset = inStream.x2();
+        this.MetaOffset = inStream.ReadInt32();
         inStream.Position = this.Offset+12;
-        this.MetaLength = inStream.x2();
+        this.MetaLength = inStream.ReadInt32();
       }
     }
     class NameRecord {
@@ -198,9 +198,9 @@ namespace WebSupergoo.ABCUpload5 {
         this.RecordSize = 12;
         this.Start = inOffset;
         inStream.Position = this.Start;
-        this.Id = inStream.x5();
+        this.Id = inStream.ReadUInt16();
         inStream.Position = this.Start+4;
-        this.Value = inStream.x2();
+        this.Value = inStream.ReadInt32();
         // Keeps the low 24 bits, the data offset; the high byte holds the attributes.
         this.Value = this.Value & 0xffffff;
       }
@@ -213,9 +213,9 @@ namespace WebSupergoo.ABCUpload5 {
       public void Read(MacCodec inStream, int inOffset) {
         this.Start = inOffset;
         inStream.Position = this.Start+24;
-        this.EntryCount = inStream.x5();
+        this.EntryCount = inStream.ReadUInt16();
         inStream.Position = this.Start+28;
-        this.Flags = inStream.x5();
+        this.Flags = inStream.ReadUInt16();
       }
     }
   }

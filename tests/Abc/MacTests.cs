@@ -10,7 +10,7 @@ namespace Tests.Abc {
             Assert.Equal("HQX", MacFileTypes.GetExtension("TEXT", "BNHQ"));
             Assert.Equal("TXT", MacFileTypes.GetExtension("TEXT", "ttxt"));
             Assert.Equal("DOC", MacFileTypes.GetExtension("WXYZ", "MSWD"));
-            Assert.Equal("PDF", MacFileTypes.GetExtension(MacCodec.x10("PDF "), MacCodec.x10("CARO")));
+            Assert.Equal("PDF", MacFileTypes.GetExtension(MacCodec.StringToCode("PDF "), MacCodec.StringToCode("CARO")));
             Assert.Equal("Abcd", MacFileTypes.GetExtension("Abcd", "none"));
         }
 
@@ -36,8 +36,8 @@ namespace Tests.Abc {
             int types = mapAt + 28, refs = types + 2 + 16;
             Put(fork, mapAt + 24, 28, 2); Put(fork, mapAt + 26, (uint)(fork.Length - mapAt), 2);
             Put(fork, types, 1, 2);
-            Put(fork, types + 2, MacCodec.x10("TEXT"), 4); Put(fork, types + 6, 1, 2); Put(fork, types + 8, (uint)(refs - types), 2);
-            Put(fork, types + 10, MacCodec.x10("ICN#"), 4); Put(fork, types + 14, 0, 2); Put(fork, types + 16, (uint)(refs + 24 - types), 2);
+            Put(fork, types + 2, MacCodec.StringToCode("TEXT"), 4); Put(fork, types + 6, 1, 2); Put(fork, types + 8, (uint)(refs - types), 2);
+            Put(fork, types + 10, MacCodec.StringToCode("ICN#"), 4); Put(fork, types + 14, 0, 2); Put(fork, types + 16, (uint)(refs + 24 - types), 2);
             ushort[] ids = { 128, 129, 1 };
             for (int i = 0; i < 3; i++) {
                 Put(fork, refs + 12 * i, ids[i], 2); Put(fork, refs + 12 * i + 2, 0xffff, 2); Put(fork, refs + 12 * i + 4, (uint)offsets[i], 4);
@@ -46,7 +46,7 @@ namespace Tests.Abc {
             var parser = new ResourceForkParser();
             parser.Load(new MacCodec(new MemoryStream(fork)));
             Assert.True(parser.Validate());
-            uint[] typeOf = { MacCodec.x10("TEXT"), MacCodec.x10("TEXT"), MacCodec.x10("ICN#") };
+            uint[] typeOf = { MacCodec.StringToCode("TEXT"), MacCodec.StringToCode("TEXT"), MacCodec.StringToCode("ICN#") };
             for (int i = 0; i < 3; i++) {
                 parser.FindResource(typeOf[i], ids[i], out int offset, out int length);
                 Assert.Equal(data[i], System.Text.Encoding.ASCII.GetString(fork, offset, length));
