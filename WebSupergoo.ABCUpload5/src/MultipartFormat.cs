@@ -360,7 +360,7 @@ namespace WebSupergoo.ABCUpload5 {
       void WritePending() {
         try {
           //copy precached data to the stream file.
-          var cpStream = this.tempFile.x1;
+          var cpStream = this.tempFile.Stream;
           for (int xx=0; xx<this.chunks.Count; xx++) {
             var bufx = (byte[])this.chunks[xx];
             cpStream.Write(bufx, 0, bufx.Length);
@@ -420,7 +420,7 @@ namespace WebSupergoo.ABCUpload5 {
 
       public void FlushFile() {
         if (this.tempFile != null) {
-          this.tempFile.x6();
+          this.tempFile.Rewind();
         }
       }
 
@@ -471,7 +471,7 @@ namespace WebSupergoo.ABCUpload5 {
       void CreateTempFile() {
         if (this.dumpFiles && this.fileName != null && this.tempFile == null) {
           this.tempFile = new TempFile();
-          if (!this.tempFile.x2) {
+          if (!this.tempFile.IsOpen) {
             // Failure to create a temp file turns spooling off for this part, so its data stays in
             // memory.
             this.dumpFiles = false;
@@ -501,12 +501,12 @@ namespace WebSupergoo.ABCUpload5 {
           }
         } else if (this.tempFile != null) {
           if (this.reserializeFiles) {
-            FileHelper.Copy(this.tempFile.x1, inStream);
+            FileHelper.Copy(this.tempFile.Stream, inStream);
           } else {
             // Without reserialization, only a marker plus the temp file reference is written in
             // place of the file contents.
             inStream.Write(MultipartFormat.fileMarker, 0, MultipartFormat.fileMarker.Length);
-            buf = Encoding.ASCII.GetBytes(this.tempFile.x0);
+            buf = Encoding.ASCII.GetBytes(this.tempFile.FilePath);
             inStream.Write(buf, 0, buf.Length);
           }
         }

@@ -24,7 +24,7 @@ namespace WebSupergoo.ABCUpload5 {
     }
 
     /// <summary>
-    /// Creates the file; x2 tells whether that succeeded.
+    /// Creates the file; IsOpen tells whether that succeeded.
     /// </summary>
     public TempFile() {
       try {
@@ -36,22 +36,22 @@ namespace WebSupergoo.ABCUpload5 {
     }
 
     /// <summary>The path of the file.</summary>
-    public string x0 {
+    public string FilePath {
       get { return this.path; }
     }
 
-    public Stream x1 {
+    public Stream Stream {
       get { return this.stream; }
     }
 
-    public bool x2 {
+    public bool IsOpen {
       get { return this.stream != null; }
     }
 
     /// <summary>
     /// Flushes what was written and rewinds, so the file is read back from its start.
     /// </summary>
-    public void x6() {
+    public void Rewind() {
       this.stream.Flush();
       this.stream.Position = 0;
     }

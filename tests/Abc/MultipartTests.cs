@@ -36,10 +36,10 @@ namespace Tests.Abc {
             Assert.Null(parser[0].TempFile);
             Assert.Equal("beach.jpg", Encoding.UTF8.GetString(parser[1].Data));
             Assert.Equal("image/jpeg", parser[1].ContentType);
-            Assert.Equal("line one\r\nline two", File.ReadAllText(parser[2].TempFile.x0));
+            Assert.Equal("line one\r\nline two", File.ReadAllText(parser[2].TempFile.FilePath));
             Assert.Equal("multipart/form-data; boundary=" + Boundary.Substring(2), parser.BoundaryText);
             Assert.Equal(body, parser.ExportBytes(0));
-            string temp = parser[1].TempFile.x0;
+            string temp = parser[1].TempFile.FilePath;
             parser.ReleaseParts();
             Assert.False(File.Exists(temp));
         }
@@ -54,7 +54,7 @@ namespace Tests.Abc {
                 foreach (bool optimize in new[] { true, false }) {
                     var parser = Parse(body, size, optimize);
                     Assert.Equal(2, parser.PartCount);
-                    Assert.Equal(inner, File.ReadAllText(parser[1].TempFile.x0));
+                    Assert.Equal(inner, File.ReadAllText(parser[1].TempFile.FilePath));
                     Assert.Equal(body, parser.ExportBytes(0));
                     parser.ReleaseParts();
                 }

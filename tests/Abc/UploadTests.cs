@@ -46,7 +46,7 @@ namespace Tests.Abc {
             string[] temps = new string[2];
             int i = 0;
             foreach (MultipartFormat.MultipartPart part in upload.Files) {
-                temps[i] = part.TempFile.x0;
+                temps[i] = part.TempFile.FilePath;
                 Assert.Equal(i == 0 ? "first" : "second", File.ReadAllText(temps[i++]));
             }
             upload.Dispose();
