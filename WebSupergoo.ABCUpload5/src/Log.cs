@@ -6,12 +6,12 @@ namespace WebSupergoo.ABCUpload5 {
   /// Writes the component's messages to the trace listeners of the application.
   /// </summary>
   internal class Log {
-    public static void x0(string inMessage) {
+    public static void Write(string inMessage) {
       Trace.WriteLine(inMessage, "WebSupergoo.ABCUpload5");
     }
 
-    public static void x3(Exception inException) {
-      x0(inException.ToString());
+    public static void WriteException(Exception inException) {
+      Write(inException.ToString());
     }
   }
 }

@@ -33,7 +33,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch(Exception ex)
 			{
-				Log.x0("Unable to read Services for Macintosh prefrences from Registry. " + ex.Message);
+				Log.Write("Unable to read Services for Macintosh prefrences from Registry. " + ex.Message);
 			}
 
 

@@ -406,7 +406,7 @@ namespace WebSupergoo.ABCUpload5 {
           // Without a temp file, a part over 1048576 bytes has its buffered chunks dropped so
           // memory cannot grow without limit.
           if (this.length > 1048576) {//this is a guess at what normal attribute data should look like, 1MB
-            Log.x0("Large corrupt upload detected. Flushing data store.");
+            Log.Write("Large corrupt upload detected. Flushing data store.");
             this.chunks.Clear();
           }
         }
@@ -476,7 +476,7 @@ namespace WebSupergoo.ABCUpload5 {
             // memory.
             this.dumpFiles = false;
             this.tempFile = null;
-            Log.x0("Unable to create temporary file. ");
+            Log.Write("Unable to create temporary file. ");
           }
         }
       }

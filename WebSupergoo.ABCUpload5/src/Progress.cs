@@ -52,7 +52,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				// Rethrowing with "throw ex" resets the stack trace to this method; every wrapper
 				// in these classes follows the same log-then-rethrow pattern.
 				throw ex;
@@ -70,7 +70,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -89,7 +89,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -108,7 +108,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -123,7 +123,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -142,7 +142,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -161,7 +161,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -191,7 +191,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				throw ex;
 			}
 
@@ -206,7 +206,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -218,7 +218,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -237,7 +237,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -256,7 +256,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -275,7 +275,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -294,7 +294,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -313,7 +313,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -329,7 +329,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -348,7 +348,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -369,7 +369,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				throw ex;
 			}
 		}
@@ -387,7 +387,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -399,7 +399,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}

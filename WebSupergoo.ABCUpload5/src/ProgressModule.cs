@@ -64,7 +64,7 @@ namespace WebSupergoo.ABCUpload5 {
             RequestHandler.x1(this, app, prog, lc, path);
           } catch (Exception ex) {
             if (UploadConfig.Instance.Advanced.LogExceptions) {
-              Log.x3(ex);
+              Log.WriteException(ex);
             }
             // The failure text goes into the progress note and is raised again, so a client
             // polling progress learns why the upload stopped.

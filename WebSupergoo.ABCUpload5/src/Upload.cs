@@ -26,7 +26,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -49,7 +49,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				throw ex;
 			}
 		}
@@ -67,7 +67,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -79,7 +79,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -103,7 +103,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				throw ex;
 			}
 		}
@@ -118,7 +118,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -130,7 +130,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -149,7 +149,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -214,7 +214,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				throw ex;
 			}
 		}
