@@ -6,7 +6,7 @@ namespace WebSupergoo.ABCUpload5 {
   /// system default).
   /// </summary>
   internal class FieldDecoder {
-    public static string x3(byte[] inData, int inCodePage) {
+    public static string Decode(byte[] inData, int inCodePage) {
       if (inData == null) {
         return null;
       }

@@ -389,7 +389,7 @@ namespace WebSupergoo.ABCUpload5 {
         var xx=new MacCodec(new MemoryStream(inData));
         string val=xx.ToString().ToLower();
         if (val.StartsWith("content-disposition:")) {
-          this.name = FieldDecoder.x3(ReadValue(xx, "name"), inCodePage);
+          this.name = FieldDecoder.Decode(ReadValue(xx, "name"), inCodePage);
           this.fileName = ReadValue(xx, "filename");
         } else if (val.StartsWith("content-type:")) {
           this.contentType = val.Substring(val.IndexOf(":")+1).Trim();

@@ -3,11 +3,11 @@ namespace WebSupergoo.ABCUpload5 {
   /// File-name parts of paths; "" when a path ends in a separator.
   /// </summary>
   internal class PathHelper {
-    public static string x1(string inPath) {
+    public static string GetFileName(string inPath) {
       return inPath.Substring(inPath.LastIndexOfAny(new char[] {'\\', '/'})+1);
     }
 
-    public static string x2(string inVirtualPath) {
+    public static string GetVirtualFileName(string inVirtualPath) {
       return inVirtualPath.Substring(inVirtualPath.LastIndexOf('/')+1);
     }
   }

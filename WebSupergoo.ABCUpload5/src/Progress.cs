@@ -66,7 +66,7 @@ namespace WebSupergoo.ABCUpload5
 			{
 				try
 				{
-					return FieldDecoder.x3(this.state.Data, this.codePage);
+					return FieldDecoder.Decode(this.state.Data, this.codePage);
 				}
 				catch (Exception ex)
 				{

@@ -54,14 +54,14 @@ namespace WebSupergoo.ABCUpload5 {
         // Requests carrying neither query field pass through untouched, so ordinary pages pay only
         // two query lookups.
         if (query != null || path != null) {
-          ProgressState prog = RequestHandler.x0(query);
+          ProgressState prog = RequestHandler.OpenSession(query);
           // Raised once before processing so listeners see the upload as started even if handling
           // fails at once.
           RaiseProgress(prog.ID);
           try {
             Registration.x4();
             TempFile.SetFolder(lc.Advanced.TempDirectory, true);
-            RequestHandler.x1(this, app, prog, lc, path);
+            RequestHandler.ProcessRequest(this, app, prog, lc, path);
           } catch (Exception ex) {
             if (UploadConfig.Instance.Advanced.LogExceptions) {
               Log.WriteException(ex);

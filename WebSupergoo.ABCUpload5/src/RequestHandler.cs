@@ -11,7 +11,7 @@ namespace WebSupergoo.ABCUpload5 {
     /// <summary>
     /// Opens the progress session of an upload id; a missing or bad id maps to 0, as in Progress.
     /// </summary>
-    public static ProgressState x0(string inID) {
+    public static ProgressState OpenSession(string inID) {
       int id;
       try {id = Convert.ToInt32(inID);}catch{id = 0;}
       return SessionCache.CreateSession(id);
@@ -21,7 +21,7 @@ namespace WebSupergoo.ABCUpload5 {
     /// Parses the request body with progress. With a dump path the files are spooled to temporary
     /// files and the rebuilt body is written to that (virtual) path.
     /// </summary>
-    public static void x1(ProgressModule inModule, HttpApplication inApp, ProgressState inProg, UploadConfig inConfig, string inDumpPath) {
+    public static void ProcessRequest(ProgressModule inModule, HttpApplication inApp, ProgressState inProg, UploadConfig inConfig, string inDumpPath) {
       HttpRequest request = inApp.Request;
       Stream body = request.InputStream;
       inProg.Note = inConfig.Notes.TransferringMessage;

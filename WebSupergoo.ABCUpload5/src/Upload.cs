@@ -171,7 +171,7 @@ namespace WebSupergoo.ABCUpload5
 				try
 				{
 					// - Extract filename and
-					string d = PathHelper.x2(path);
+					string d = PathHelper.GetVirtualFileName(path);
 		
 					//strip off filename to translate path
 					path = path.Substring(0, path.Length - d.Length);
@@ -191,7 +191,7 @@ namespace WebSupergoo.ABCUpload5
 			// Check to see if the filename part is blank
 			// This indicates that the Save() method has been supplied
 			// with a directory instead of a file path
-			if (PathHelper.x1(path) == "")
+			if (PathHelper.GetFileName(path) == "")
 			{
 				throw new Exception("No file name provided.");
 			}
