@@ -14,7 +14,7 @@ namespace WebSupergoo.ABCUpload5 {
     protected void WriteStreams(string inPath) {
       string dpath=inPath+":AFP_Resource";
       string ipath=inPath+":AFP_AfpInfo";
-      Stream data=this.macBinary.dn;
+      Stream data=this.macBinary.ResourceFork;
       // An empty resource part gets no resource stream at all.
       if (data.Length > 0) {
         FileHelper.WriteStream(dpath, this.overwrite, data);
@@ -27,7 +27,7 @@ namespace WebSupergoo.ABCUpload5 {
         //this preserves fields like Location, View, lock, invalid, bundle, busy
         info.CopyHeader(FileHelper.ReadAllBytes(ipath));
       } catch {}
-      info.SetFinderInfo(this.macBinary.x3, this.macBinary.x4, this.macBinary.x5, this.macBinary.x6);
+      info.SetFinderInfo(this.macBinary.TypeCode, this.macBinary.CreatorCode, this.macBinary.FinderFlags1, this.macBinary.FinderFlags2);
 
       //write finder info
       FileHelper.WriteAllBytes(ipath, this.overwrite, info.data, 0, info.size);
@@ -55,7 +55,7 @@ namespace WebSupergoo.ABCUpload5 {
 
     protected void WriteDataFork(string inPath) {
       //write data fork to disk
-      FileHelper.WriteStream(inPath, this.overwrite, this.macBinary.x0);
+      FileHelper.WriteStream(inPath, this.overwrite, this.macBinary.DataFork);
     }
 
     public AppleDoubleWriter(MacBinaryHeader inMacBinary) {

@@ -6,11 +6,11 @@ namespace WebSupergoo.ABCUpload5 {
   /// Finder flag bytes.
   /// </summary>
   internal class MacBinaryHeader {
-    public Stream x0;
-    public Stream dn;
-    public uint x3;
-    public uint x4;
-    public byte x5;
-    public byte x6;
+    public Stream DataFork;
+    public Stream ResourceFork;
+    public uint TypeCode;
+    public uint CreatorCode;
+    public byte FinderFlags1;
+    public byte FinderFlags2;
   }
 }
