@@ -47,10 +47,10 @@ namespace WebSupergoo.ABCUpload5 {
       /// so the full parser handles it.
       /// </summary>
       bool IsBodyOnly(byte[] inBoundary, byte[] inBuffer, int inStart) {
-        int whyte = inBoundary.Length;
+        int length = inBoundary.Length;
         int dashes;
         //count the leading dashes of the boundary
-        for (dashes=0; dashes<whyte; dashes++) {
+        for (dashes=0; dashes<length; dashes++) {
           if (inBoundary[dashes] != '-') break;
         }
         // Boundaries with fewer than five leading dashes cannot be skipped over by dash-sized
@@ -58,19 +58,19 @@ namespace WebSupergoo.ABCUpload5 {
         if (dashes < 5) {
           return false;
         }
-        whyte = inBuffer.Length;
+        length = inBuffer.Length;
         //make sure data is at least \r\n--\r\n--\r\n
-        if (whyte < 10) {
+        if (length < 10) {
           return false;
         }
         //ignore data chunks that contain "-" or "--" at the beginning...
         // The samples reach the last byte, so a run of boundary dashes near the end is seen too.
-        for (int xx=inStart+2; xx < whyte; ) {
+        for (int xx=inStart+2; xx < length; ) {
           if (inBuffer[xx] != '-') {
             xx += dashes;
             continue;
           }
-          if (xx+2 < whyte && inBuffer[xx+1] == '-' && inBuffer[xx+2] == '-') {
+          if (xx+2 < length && inBuffer[xx+1] == '-' && inBuffer[xx+2] == '-') {
             //ends with boundary
             return false;
           }
@@ -82,17 +82,17 @@ namespace WebSupergoo.ABCUpload5 {
         }
         // A chunk ending in "--", "\n-", "\r\n" or "\r" may be cut mid-boundary and must go
         // through the full parser.
-        if (inBuffer[whyte-1] == '-') {
-          if (inBuffer[whyte-2] == '-') {
+        if (inBuffer[length-1] == '-') {
+          if (inBuffer[length-2] == '-') {
             return false;
-          } else if (inBuffer[whyte-2] == '\n') {
-            return false;
-          }
-        } else if (inBuffer[whyte-1] == '\n') {
-          if (inBuffer[whyte-2] == '\r') {
+          } else if (inBuffer[length-2] == '\n') {
             return false;
           }
-        } else if (inBuffer[whyte-1] == '\r') {
+        } else if (inBuffer[length-1] == '\n') {
+          if (inBuffer[length-2] == '\r') {
+            return false;
+          }
+        } else if (inBuffer[length-1] == '\r') {
           return false;
         }
         return true;
@@ -167,7 +167,7 @@ namespace WebSupergoo.ABCUpload5 {
       /// needs more data; unused bytes stay buffered for the next call.
       /// </summary>
       public void ParseBuffer(byte[] inBuffer) {
-        bool suscribed=true;
+        bool parsing=true;
         this.Append(inBuffer);
         long pos, nextlen;
 
@@ -177,23 +177,23 @@ namespace WebSupergoo.ABCUpload5 {
         if (this.optimize && this.state == ParseState.ReadBody && this.IsBodyOnly(this.boundary, this.buffer, 0)) {
           this.CurrentPart.AddChunk(this.buffer);
           stream.Position = stream.Length;
-          suscribed = false;
+          parsing = false;
         }
 
-        while (suscribed) {
+        while (parsing) {
           switch (this.state) {
           case ParseState.Idle:
             stream.Position = 0;
-            suscribed = false;
+            parsing = false;
             break;
           case ParseState.ReadPreamble:
             this.boundaryLine=MultipartFormat.BoundaryHelper.ReadBoundaryLine(stream);
             this.boundary=MultipartFormat.BoundaryHelper.ReadBoundary(stream);
-            suscribed = this.boundaryLine.Length>0 && this.boundary.Length>0;
+            parsing = this.boundaryLine.Length>0 && this.boundary.Length>0;
             // The boundary helpers move the stream, so it is rewound before searching from the
             // start.
             stream.Position = 0;//rewind
-            if (suscribed) {
+            if (parsing) {
               this.state=ParseState.FindBoundary;
             }
             break;
@@ -209,7 +209,7 @@ namespace WebSupergoo.ABCUpload5 {
             if (nextlen >= pos) {
               this.state=ParseState.ReadHeaders;
             } else {
-              suscribed = false;
+              parsing = false;
               stream.Position = pos;//rewind
             }
             break;
@@ -227,7 +227,7 @@ namespace WebSupergoo.ABCUpload5 {
               stream.Position += 2;
               this.CurrentPart.AddAttribute(xx, this.codePage);
             } else {
-              suscribed = false;
+              parsing = false;
               stream.Position = pos;//rewind
             }
             break;
@@ -253,7 +253,7 @@ namespace WebSupergoo.ABCUpload5 {
               if (nextlen > 0) {
                 this.CurrentPart.AddChunkFromStream(stream, nextlen);
               }
-              suscribed = false;
+              parsing = false;
             }
             break;
           }
