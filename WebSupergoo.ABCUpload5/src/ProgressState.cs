@@ -261,7 +261,7 @@ namespace WebSupergoo.ABCUpload5
 			// chunk of 0 or 64 KiB or more gives a single slot, which keeps the current rate at 0.
 			if (inChunkSize > 0 && inChunkSize < 0x10000)
 			{
-				len = (int)(0x10000 / inChunkSize);
+				len = 0x10000 / inChunkSize;
 			}
 
 			//Create array with n buckets for storing time stamps and buffer size at bucket time.
