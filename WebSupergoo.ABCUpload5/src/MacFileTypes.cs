@@ -207,28 +207,28 @@ namespace WebSupergoo.ABCUpload5
 		{
 			// Registry values store codes as "TYPE=xxxx" and "CREATOR=xxxx" strings with trailing
 			// spaces trimmed, so codes such as "ZIP " are compared as "ZIP".
-			string e = "TYPE=" + MacCodec.CodeToString(inType).Trim();
-			string a = "CREATOR=" + MacCodec.CodeToString(inCreator).Trim();
+			string typeValue = "TYPE=" + MacCodec.CodeToString(inType).Trim();
+			string creatorValue = "CREATOR=" + MacCodec.CodeToString(inCreator).Trim();
 			
-			string b = null;
-			string d = "";
+			string id = null;
+			string extension = "";
 
 			// If the key is missing, OpenSubKey returns null and the next line throws;
 			// GetExtension catches and logs that, then uses the table.
-			RegistryKey f = Registry.LocalMachine.OpenSubKey(TypeCreatorsKey);
-			string[] g = f.GetValueNames();
-			foreach (string h in g)
+			RegistryKey key = Registry.LocalMachine.OpenSubKey(TypeCreatorsKey);
+			string[] names = key.GetValueNames();
+			foreach (string name in names)
 			{
 				try
 				{
 					// Each value is expected to be a string array holding the creator at index 0
 					// and the type at index 1; values of any other shape throw and are skipped.
-					Array i = (Array) f.GetValue(h);
-					if ((string) i.GetValue(0) != a) continue;
-					if ((string) i.GetValue(1) != e) continue;
+					Array value = (Array) key.GetValue(name);
+					if ((string) value.GetValue(0) != creatorValue) continue;
+					if ((string) value.GetValue(1) != typeValue) continue;
 					// The matching value name is the entry's ID; the Extensions key refers back to
 					// it as "ID=" plus that name.
-					b = "ID=" + h;
+					id = "ID=" + name;
 					break;
 				}
 				catch
@@ -236,21 +236,21 @@ namespace WebSupergoo.ABCUpload5
 					continue;
 				}
 			}
-			f.Close();
+			key.Close();
 
-			if (b != null)
+			if (id != null)
 			{
 				// Second pass: the extension is the name of the value whose first element is the
 				// ID string found above.
-				f = Registry.LocalMachine.OpenSubKey(ExtensionsKey);
-				g = f.GetValueNames();
-				foreach (string h in g)
+				key = Registry.LocalMachine.OpenSubKey(ExtensionsKey);
+				names = key.GetValueNames();
+				foreach (string name in names)
 				{
 					try
 					{
-						Array i = (Array) f.GetValue(h);
-						if ((string) i.GetValue(0) != b) continue;
-						d = h;
+						Array value = (Array) key.GetValue(name);
+						if ((string) value.GetValue(0) != id) continue;
+						extension = name;
 						break;
 					}
 					catch
@@ -258,9 +258,9 @@ namespace WebSupergoo.ABCUpload5
 						continue;
 					}
 				}
-				f.Close();
+				key.Close();
 			}
-			return d;
+			return extension;
 		}
 	}
 }
