@@ -47,10 +47,10 @@ namespace WebSupergoo.ABCUpload5 {
       /// so the full parser handles it.
       /// </summary>
       bool IsBodyOnly(byte[] inBoundary, byte[] inBuffer, int inStart) {
-        int whyte = inBoundary.Length;
+        int length = inBoundary.Length;
         int dashes;
         //count the leading dashes of the boundary
-        for (dashes=0; dashes<whyte; dashes++) {
+        for (dashes=0; dashes<length; dashes++) {
           if (inBoundary[dashes] != '-') break;
         }
         // Boundaries with fewer than five leading dashes cannot be skipped over by dash-sized
@@ -58,19 +58,19 @@ namespace WebSupergoo.ABCUpload5 {
         if (dashes < 5) {
           return false;
         }
-        whyte = inBuffer.Length;
+        length = inBuffer.Length;
         //make sure data is at least \r\n--\r\n--\r\n
-        if (whyte < 10) {
+        if (length < 10) {
           return false;
         }
         //ignore data chunks that contain "-" or "--" at the beginning...
         // The samples reach the last byte, so a run of boundary dashes near the end is seen too.
-        for (int xx=inStart+2; xx < whyte; ) {
+        for (int xx=inStart+2; xx < length; ) {
           if (inBuffer[xx] != '-') {
             xx += dashes;
             continue;
           }
-          if (xx+2 < whyte && inBuffer[xx+1] == '-' && inBuffer[xx+2] == '-') {
+          if (xx+2 < length && inBuffer[xx+1] == '-' && inBuffer[xx+2] == '-') {
             //ends with boundary
             return false;
           }
@@ -82,17 +82,17 @@ namespace WebSupergoo.ABCUpload5 {
         }
         // A chunk ending in "--", "\n-", "\r\n" or "\r" may be cut mid-boundary and must go
         // through the full parser.
-        if (inBuffer[whyte-1] == '-') {
-          if (inBuffer[whyte-2] == '-') {
+        if (inBuffer[length-1] == '-') {
+          if (inBuffer[length-2] == '-') {
             return false;
-          } else if (inBuffer[whyte-2] == '\n') {
-            return false;
-          }
-        } else if (inBuffer[whyte-1] == '\n') {
-          if (inBuffer[whyte-2] == '\r') {
+          } else if (inBuffer[length-2] == '\n') {
             return false;
           }
-        } else if (inBuffer[whyte-1] == '\r') {
+        } else if (inBuffer[length-1] == '\n') {
+          if (inBuffer[length-2] == '\r') {
+            return false;
+          }
+        } else if (inBuffer[length-1] == '\r') {
           return false;
         }
         return true;
@@ -167,7 +167,7 @@ namespace WebSupergoo.ABCUpload5 {
       /// needs more data; unused bytes stay buffered for the next call.
       /// </summary>
       public void ParseBuffer(byte[] inBuffer) {
-        bool suscribed=true;
+        bool parsing=true;
         this.Append(inBuffer);
         long pos, nextlen;
 
@@ -177,45 +177,45 @@ namespace WebSupergoo.ABCUpload5 {
         if (this.optimize && this.state == ParseState.ReadBody && this.IsBodyOnly(this.boundary, this.buffer, 0)) {
           this.CurrentPart.AddChunk(this.buffer);
           stream.Position = stream.Length;
-          suscribed = false;
+          parsing = false;
         }
 
-        while (suscribed) {
+        while (parsing) {
           switch (this.state) {
           case ParseState.Idle:
             stream.Position = 0;
-            suscribed = false;
+            parsing = false;
             break;
           case ParseState.ReadPreamble:
             this.boundaryLine=MultipartFormat.BoundaryHelper.ReadBoundaryLine(stream);
             this.boundary=MultipartFormat.BoundaryHelper.ReadBoundary(stream);
-            suscribed = this.boundaryLine.Length>0 && this.boundary.Length>0;
+            parsing = this.boundaryLine.Length>0 && this.boundary.Length>0;
             // The boundary helpers move the stream, so it is rewound before searching from the
             // start.
             stream.Position = 0;//rewind
-            if (suscribed) {
+            if (parsing) {
               this.state=ParseState.FindBoundary;
             }
             break;
           case ParseState.FindBoundary:
-            nextlen=stream.x0(this.boundary);
+            nextlen=stream.Find(this.boundary);
             this.state=nextlen<0 ? ParseState.Idle : ParseState.SkipLineBreak;
             break;
           case ParseState.SkipLineBreak:
             pos=stream.Position;
-            nextlen=stream.x0(MultipartFormat.lineBreak);
-            // x0 returns a position below the start when the break is not found yet; parsing then
+            nextlen=stream.Find(MultipartFormat.lineBreak);
+            // Find returns a position below the start when the break is not found yet; parsing then
             // waits for more data.
             if (nextlen >= pos) {
               this.state=ParseState.ReadHeaders;
             } else {
-              suscribed = false;
+              parsing = false;
               stream.Position = pos;//rewind
             }
             break;
           case ParseState.ReadHeaders:
             pos=stream.Position;
-            nextlen=stream.x0(MultipartFormat.lineBreak);
+            nextlen=stream.Find(MultipartFormat.lineBreak);
             // An empty line ends the headers and the body begins.
             if (nextlen == pos) {
               this.state=ParseState.ReadBody;
@@ -227,13 +227,13 @@ namespace WebSupergoo.ABCUpload5 {
               stream.Position += 2;
               this.CurrentPart.AddAttribute(xx, this.codePage);
             } else {
-              suscribed = false;
+              parsing = false;
               stream.Position = pos;//rewind
             }
             break;
           case ParseState.ReadBody:
             pos=stream.Position;
-            nextlen=stream.x0(this.boundary);
+            nextlen=stream.Find(this.boundary);
             if (nextlen >= pos) {
               stream.Position = pos;
               // The CRLF before the boundary belongs to the delimiter, not to the part body.
@@ -253,7 +253,7 @@ namespace WebSupergoo.ABCUpload5 {
               if (nextlen > 0) {
                 this.CurrentPart.AddChunkFromStream(stream, nextlen);
               }
-              suscribed = false;
+              parsing = false;
             }
             break;
           }
@@ -360,7 +360,7 @@ namespace WebSupergoo.ABCUpload5 {
       void WritePending() {
         try {
           //copy precached data to the stream file.
-          var cpStream = this.tempFile.x1;
+          var cpStream = this.tempFile.Stream;
           for (int xx=0; xx<this.chunks.Count; xx++) {
             var bufx = (byte[])this.chunks[xx];
             cpStream.Write(bufx, 0, bufx.Length);
@@ -389,7 +389,7 @@ namespace WebSupergoo.ABCUpload5 {
         var xx=new MacCodec(new MemoryStream(inData));
         string val=xx.ToString().ToLower();
         if (val.StartsWith("content-disposition:")) {
-          this.name = FieldDecoder.x3(ReadValue(xx, "name"), inCodePage);
+          this.name = FieldDecoder.Decode(ReadValue(xx, "name"), inCodePage);
           this.fileName = ReadValue(xx, "filename");
         } else if (val.StartsWith("content-type:")) {
           this.contentType = val.Substring(val.IndexOf(":")+1).Trim();
@@ -406,7 +406,7 @@ namespace WebSupergoo.ABCUpload5 {
           // Without a temp file, a part over 1048576 bytes has its buffered chunks dropped so
           // memory cannot grow without limit.
           if (this.length > 1048576) {//this is a guess at what normal attribute data should look like, 1MB
-            Log.x0("Large corrupt upload detected. Flushing data store.");
+            Log.Write("Large corrupt upload detected. Flushing data store.");
             this.chunks.Clear();
           }
         }
@@ -420,7 +420,7 @@ namespace WebSupergoo.ABCUpload5 {
 
       public void FlushFile() {
         if (this.tempFile != null) {
-          this.tempFile.x6();
+          this.tempFile.Rewind();
         }
       }
 
@@ -471,12 +471,12 @@ namespace WebSupergoo.ABCUpload5 {
       void CreateTempFile() {
         if (this.dumpFiles && this.fileName != null && this.tempFile == null) {
           this.tempFile = new TempFile();
-          if (!this.tempFile.x2) {
+          if (!this.tempFile.IsOpen) {
             // Failure to create a temp file turns spooling off for this part, so its data stays in
             // memory.
             this.dumpFiles = false;
             this.tempFile = null;
-            Log.x0("Unable to create temporary file. ");
+            Log.Write("Unable to create temporary file. ");
           }
         }
       }
@@ -501,12 +501,12 @@ namespace WebSupergoo.ABCUpload5 {
           }
         } else if (this.tempFile != null) {
           if (this.reserializeFiles) {
-            FileHelper.Copy(this.tempFile.x1, inStream);
+            FileHelper.Copy(this.tempFile.Stream, inStream);
           } else {
             // Without reserialization, only a marker plus the temp file reference is written in
             // place of the file contents.
             inStream.Write(MultipartFormat.fileMarker, 0, MultipartFormat.fileMarker.Length);
-            buf = Encoding.ASCII.GetBytes(this.tempFile.x0);
+            buf = Encoding.ASCII.GetBytes(this.tempFile.FilePath);
             inStream.Write(buf, 0, buf.Length);
           }
         }
@@ -526,13 +526,13 @@ namespace WebSupergoo.ABCUpload5 {
 
         // Finds the name, then the next "=", then the next quote; only the last search is checked
         // for failure.
-        start=inStream.x0(val);
-        start=inStream.x0(Encoding.ASCII.GetBytes("="));
-        start=inStream.x0(Encoding.ASCII.GetBytes("\""));
+        start=inStream.Find(val);
+        start=inStream.Find(Encoding.ASCII.GetBytes("="));
+        start=inStream.Find(Encoding.ASCII.GetBytes("\""));
         if (start < 0) {
           return null;
         }
-        end=inStream.x0(Encoding.ASCII.GetBytes("\";"));
+        end=inStream.Find(Encoding.ASCII.GetBytes("\";"));
         if (end < 0) {
           // With no closing quote-semicolon the value runs to the end of the header line.
           end=inStream.Length-1;
@@ -559,11 +559,11 @@ namespace WebSupergoo.ABCUpload5 {
         long len=0;
         long adj=0;
         bool crlf=false;
-        pos = stream.x0(MultipartFormat.doubleDash);
+        pos = stream.Find(MultipartFormat.doubleDash);
         if (pos < 0) {
           return boundary;
         }
-        len = stream.x0(MultipartFormat.lineBreak);
+        len = stream.Find(MultipartFormat.lineBreak);
         if (len < 0) {
           return boundary;
         }
@@ -571,7 +571,7 @@ namespace WebSupergoo.ABCUpload5 {
         // two dashes are prepended.
         if (pos >= MultipartFormat.boundaryKey.Length) {
           stream.Position = pos-MultipartFormat.boundaryKey.Length;
-          if (stream.x1(MultipartFormat.boundaryKey)) {
+          if (stream.Matches(MultipartFormat.boundaryKey)) {
             crlf = true;
           }
         }
@@ -607,7 +607,7 @@ namespace WebSupergoo.ABCUpload5 {
 
         // Check that the boundary occurs in the data.
         stream.Position = 0;
-        pos=stream.x0(boundary);
+        pos=stream.Find(boundary);
         // If the boundary with dashes is not in the data, it is retried without its first two
         // bytes; an empty result stops parsing.
         if (pos < 0 && boundary.Length > 2) {
@@ -615,7 +615,7 @@ namespace WebSupergoo.ABCUpload5 {
           Array.Copy(boundary, 2, buf, 0, boundary.Length-2);
           boundary = buf;
           stream.Position = 0;
-          pos=stream.x0(boundary);
+          pos=stream.Find(boundary);
           if (pos < 0) {
             boundary = new byte[0];
           }

@@ -54,17 +54,17 @@ namespace WebSupergoo.ABCUpload5 {
         // Requests carrying neither query field pass through untouched, so ordinary pages pay only
         // two query lookups.
         if (query != null || path != null) {
-          ProgressState prog = RequestHandler.x0(query);
+          ProgressState prog = RequestHandler.OpenSession(query);
           // Raised once before processing so listeners see the upload as started even if handling
           // fails at once.
           RaiseProgress(prog.ID);
           try {
             Registration.x4();
             TempFile.SetFolder(lc.Advanced.TempDirectory, true);
-            RequestHandler.x1(this, app, prog, lc, path);
+            RequestHandler.ProcessRequest(this, app, prog, lc, path);
           } catch (Exception ex) {
             if (UploadConfig.Instance.Advanced.LogExceptions) {
-              Log.x3(ex);
+              Log.WriteException(ex);
             }
             // The failure text goes into the progress note and is raised again, so a client
             // polling progress learns why the upload stopped.

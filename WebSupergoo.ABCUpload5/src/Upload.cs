@@ -26,7 +26,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -49,7 +49,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				throw ex;
 			}
 		}
@@ -67,7 +67,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -79,7 +79,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -103,7 +103,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				throw ex;
 			}
 		}
@@ -118,7 +118,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -130,7 +130,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -149,7 +149,7 @@ namespace WebSupergoo.ABCUpload5
 				}
 				catch (Exception ex)
 				{
-					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+					if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 					throw ex;
 				}
 			}
@@ -171,7 +171,7 @@ namespace WebSupergoo.ABCUpload5
 				try
 				{
 					// - Extract filename and
-					string d = PathHelper.x2(path);
+					string d = PathHelper.GetVirtualFileName(path);
 		
 					//strip off filename to translate path
 					path = path.Substring(0, path.Length - d.Length);
@@ -191,7 +191,7 @@ namespace WebSupergoo.ABCUpload5
 			// Check to see if the filename part is blank
 			// This indicates that the Save() method has been supplied
 			// with a directory instead of a file path
-			if (PathHelper.x1(path) == "")
+			if (PathHelper.GetFileName(path) == "")
 			{
 				throw new Exception("No file name provided.");
 			}
@@ -214,7 +214,7 @@ namespace WebSupergoo.ABCUpload5
 			}
 			catch (Exception ex)
 			{
-				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.x3(ex);}
+				if (UploadConfig.Instance.Advanced.LogExceptions) {Log.WriteException(ex);}
 				throw ex;
 			}
 		}
