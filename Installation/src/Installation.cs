@@ -641,7 +641,7 @@ private System.Windows.Forms.Label ProgressLabel;
 					this.ProgressListBox.Update();
 					this.ProgressListBox.SelectedIndex = index;
 					break;
-				case MessageTypes.ContinueOrAbort:
+				case MessageTypes.AGOUT:
 					// The second button, No, is the default; only an explicit No cancels the
 					// worker.
 					if (MessageBox.Show(this, message.Message, bgWorkerMsg.Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.No) {

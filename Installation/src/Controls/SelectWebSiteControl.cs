@@ -351,10 +351,10 @@ namespace Installation.Controls
 					IIsWebServer webServer = ( IIsWebServer ) EPiServerURLComboBox.SelectedItem ;
 
 					EPiServerVirtualComboBox.DisplayMember = "Name";
-					IIsWebFolder[] webFolders = webServer.RootVirtualDir.WebFolders ;
+					IIsWebFolder[] webFolders = ( IIsWebFolder[] ) webServer.RootVirtualDir.WebFolders ;
 					foreach ( Se.AlteTec.Installation.InstallationBaseClass ibc in Se.AlteTec.Installation.InstallationHelper.InstallationClasses ) 
 					{
-						webFolders = ibc.FilterWebFolders( webFolders ) ;
+						webFolders = ( IIsWebFolder[] ) ibc.FilterWebFolders( webFolders ) ;
 					}
 
 					ArrayList newComboBoxSource = Se.AlteTec.Collections.NameObjectItem.CreateArrayList( webFolders , "Name" ) ;

@@ -17,7 +17,7 @@ namespace Se.AlteTec.Event
 		Done,
 		Warning,
 		Error,
-		ContinueOrAbort,
+		AGOUT,
 		QuestionAsked,
 		Start = Began,
 		Success = Began,
